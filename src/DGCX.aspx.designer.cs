@@ -1,0 +1,32 @@
+public partial class management_SettlementTax_DGCX {
+protected global::DevExpress.Web.ASPxEditors.ASPxComboBox ddlcmpname;
+protected global::DevExpress.Web.ASPxEditors.ASPxComboBox ddlsegment;
+protected global::DevExpress.Web.ASPxEditors.ASPxComboBox ddlRateType;
+protected global::DevExpress.Web.ASPxEditors.ASPxDateEdit dtFrom;
+protected global::DevExpress.Web.ASPxEditors.ASPxDateEdit dtTo;
+protected global::System.Web.UI.WebControls.Label lbl6;
+protected global::System.Web.UI.WebControls.TextBox txtGroup;
+protected global::System.Web.UI.WebControls.TextBox txtGroup_hidden;
+protected global::System.Web.UI.WebControls.TextBox TxtProduct;
+protected global::System.Web.UI.WebControls.TextBox TxtProduct_hidden;
+protected global::System.Web.UI.WebControls.TextBox TxtExchange;
+protected global::System.Web.UI.WebControls.TextBox TxtExchange_hidden;
+protected global::System.Web.UI.WebControls.TextBox TxtFeeRate;
+protected global::System.Web.UI.WebControls.TextBox TxtMinAmount;
+protected global::System.Web.UI.WebControls.TextBox TxtMaxAmount;
+protected global::System.Web.UI.WebControls.TextBox TxtCurrency;
+protected global::System.Web.UI.WebControls.TextBox TxtCurrency_hidden;
+protected global::System.Web.UI.WebControls.DropDownList ddlAssetType;
+protected global::System.Web.UI.WebControls.DropDownList ddlProductType;
+protected global::System.Web.UI.WebControls.DropDownList DdlTradeType;
+protected global::System.Web.UI.WebControls.DropDownList ddlTransactionType;
+protected global::System.Web.UI.WebControls.DropDownList ddlcalculatedOn;
+protected global::System.Web.UI.WebControls.DropDownList ddlcalculatedOn1;
+protected global::System.Web.UI.WebControls.DropDownList DdlDecimalPoint;
+protected global::System.Web.UI.WebControls.DropDownList DdlroundPattern;
+protected global::System.Web.UI.WebControls.DropDownList ddlTaxApplicable;
+protected global::System.Web.UI.WebControls.RadioButton radScripAll;
+protected global::System.Web.UI.WebControls.RadioButton radScripSelected;
+protected global::System.Web.UI.WebControls.HiddenField hdType;
+protected global::System.Web.UI.WebControls.Button Button1;
+}
