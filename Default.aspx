@@ -8,7 +8,7 @@ var editwin = { close: function () { document.getElementById('frame').src = 'abo
 function PopulateGrid(id) { }
 function URL() { window.location.href = '/Default.aspx'; }
 function openPage(page, query) { document.getElementById('frame').src = '/Default.aspx?go=' + encodeURIComponent(page) + '&q=' + encodeURIComponent(query || ''); }
-function framed(f) { try { f.contentWindow.opener = window; } catch (e) { } }
+
 </script>
 </head>
 <body>
@@ -42,10 +42,11 @@ function framed(f) { try { f.contentWindow.opener = window; } catch (e) { } }
 <tr><td><a href="javascript:openPage('FXRateEntryRootPopup.aspx', document.getElementById('qFx').value)">FX rate</a> <input id="qFx" size="60" value="id=Add&dt=<%= DateTime.Today.ToString("MM/dd/yyyy") %>" /></td></tr>
 <tr><td><a href="javascript:openPage('HRrecruitmentagent_general.aspx', document.getElementById('qAgent').value)">Recruitment agent</a> <input id="qAgent" value="id=ADD" /></td></tr>
 <tr><td><a href="javascript:openPage('dpacc.aspx', document.getElementById('qDp').value)">Special DP account</a> <input id="qDp" value="id=ADD/9" /> (ADD/9 NSDL, ADD/1 CDSL, or an id)</td></tr>
+<tr><td><a href="javascript:openPage('Exch_Product_Details.aspx')">Exchange trades import details</a></td></tr>
 <tr><td><a href="javascript:openPage('changeclienttradesNSE.aspx')">Change client trades</a></td></tr>
 <tr><td><a href="javascript:openPage('customfiles.aspx')">Custom export files</a></td></tr>
 </table>
-<iframe id="frame" name="frame" onload="framed(this)" style="width:100%;height:600px;border:1px solid #999"></iframe>
+<iframe id="frame" name="frame" style="width:100%;height:600px;border:1px solid #999"></iframe>
 </asp:Panel>
 </form>
 </body>

@@ -41,7 +41,9 @@ public partial class _Default : System.Web.UI.Page
         if (page != null && Session["LastCompany"] != null)
         {
             if (page == "HRrecruitmentagent_general.aspx")
-                Session["requesttype"] = "RecruitmentAgent";
+                Session["requesttype"] = "RA";
+            if (page == "Exch_Product_Details.aspx")
+                Session["ImportDetails"] = new GenericStoreProcedure().Procedure_DataSet(new[] { "companyid|_varchar|10|" + Session["LastCompany"], "segment|_int|0|" + Session["usersegid"] }, "ComExchangeTrades_ImportDetails");
             Response.Redirect("src/" + page + (string.IsNullOrEmpty(Request.QueryString["q"]) ? "" : "?" + Request.QueryString["q"]), true);
         }
         if (!IsPostBack && Session["userid"] != null)

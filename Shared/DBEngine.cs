@@ -24,6 +24,17 @@ public class DBEngine
         return dt;
     }
 
+    public DataTable GetDataTable(string sql, params SqlParameter[] parameters)
+    {
+        DataTable dt = new DataTable();
+        using (SqlDataAdapter adapter = new SqlDataAdapter(sql, connectionString))
+        {
+            adapter.SelectCommand.Parameters.AddRange(parameters);
+            adapter.Fill(dt);
+        }
+        return dt;
+    }
+
     public DataTable GetDataTable(string table, string fields)
     {
         return GetDataTable("select " + fields + " from " + table);

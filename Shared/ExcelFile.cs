@@ -36,7 +36,7 @@ public class ExcelFile
         HttpResponse response = HttpContext.Current.Response;
         response.Clear();
         response.ContentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";
-        response.AddHeader("Content-Disposition", "attachment; filename=" + Path.GetFileName(path));
+        response.AddHeader("Content-Disposition", "attachment; filename=\"" + Path.GetFileName(path) + "\"");
         response.TransmitFile(path);
         response.End();
     }

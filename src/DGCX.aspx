@@ -9,16 +9,18 @@ function Page_Load(){Scrip(document.getElementById('radScripSelected').checked?'
 function Scrip(a){show('trProduct',a=='b');}
 function OnTaxChangedFromPage(n){show('trCalc1',n!='2');['trCalc2','trDec','trRound','trMin','trMax'].forEach(function(r){show(r,n=='2');});}
 function HideAfterReload(){Page_Load();}
-function textValidation(){var r=document.getElementById('TxtFeeRate').value;
-if(r==''||isNaN(r)){alert('Please enter a valid Fee Rate.');return false;}
-if(document.getElementById('dtFrom').value==''){alert('Please select From Date.');return false;}return true;}
+function v(id){return document.getElementById(id).value.trim();}
+function textValidation(){if(v('TxtFeeRate')==''||isNaN(v('TxtFeeRate'))){alert('Please enter a valid Fee Rate.');return false;}
+if(document.getElementById('radScripSelected').checked&&v('TxtProduct_hidden')==''){alert('Please select a Product from the list.');return false;}
+if(v('ddlRateType')=='2'&&(isNaN(v('TxtMinAmount'))||isNaN(v('TxtMaxAmount')))){alert('Please enter valid Min and Max Per Unit amounts.');return false;}
+if(!/^\d\d-\d\d-\d{4}$/.test(v('dtFrom'))){alert('Please enter From Date as dd-mm-yyyy.');return false;}return true;}
 function winclose(){parent.editwin.close();}
 function ALERT(){alert('A rate from this date already exists.');}
 var selected={};
 function ReceiveServerData(rValue,context){var a=rValue.split('~');selected[a[0]]=a[1];}
 </script>
 </head>
-<body>
+<body onload="Page_Load()">
 <form id="form1" runat="server">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <asp:SqlDataSource ID="dsCompany" runat="server" ConnectionString="<%$ AppSettings:DBConnectionDefault %>" ProviderName="System.Data.SqlClient" SelectCommand="select cmp_internalid, cmp_Name from tbl_master_company" />
@@ -32,7 +34,7 @@ function ReceiveServerData(rValue,context){var a=rValue.split('~');selected[a[0]
 <tr><td>Asset Type</td><td><asp:DropDownList ID="ddlAssetType" runat="server"><asp:ListItem Value="ANY" Text="Any" /><asp:ListItem Value="CUR" Text="Currency" /><asp:ListItem Value="COM" Text="Commodity" /><asp:ListItem Value="IDX" Text="Index" /></asp:DropDownList></td></tr>
 <tr><td>Product Type</td><td><asp:DropDownList ID="ddlProductType" runat="server"><asp:ListItem Value="ANY" Text="Any" /><asp:ListItem Value="FUT" Text="Futures" /><asp:ListItem Value="OPT" Text="Options" /></asp:DropDownList></td></tr>
 <tr><td>Scrip</td><td><asp:RadioButton ID="radScripAll" runat="server" GroupName="Scrip" Text="All" Checked="true" onclick="Scrip('a')" /><asp:RadioButton ID="radScripSelected" runat="server" GroupName="Scrip" Text="Selected" onclick="Scrip('b')" /></td></tr>
-<tr id="trProduct"><td>Product</td><td><asp:TextBox ID="TxtProduct" runat="server" autocomplete="off" onkeyup="CallAjax(this,'GenericAjaxList',event,'UnderLyingAssets$A$47')" /><asp:TextBox ID="TxtProduct_hidden" runat="server" style="display:none" /></td></tr>
+<tr id="trProduct"><td>Product</td><td><asp:TextBox ID="TxtProduct" runat="server" autocomplete="off" onkeyup="CallAjax(this,'GenericAjaxList',event,'UnderLyingAssets$A$')" /><asp:TextBox ID="TxtProduct_hidden" runat="server" style="display:none" /></td></tr>
 <tr><td>Exchange</td><td><asp:TextBox ID="TxtExchange" runat="server" autocomplete="off" onkeyup="CallAjax(this,'GenericAjaxList',event,'ExchangesDetail')" /><asp:TextBox ID="TxtExchange_hidden" runat="server" style="display:none" /></td></tr>
 <tr><td>Trade Type</td><td><asp:DropDownList ID="DdlTradeType" runat="server"><asp:ListItem Value="0" Text="All" /><asp:ListItem Value="1" Text="Square-Off" /><asp:ListItem Value="2" Text="Carry Forward" /><asp:ListItem Value="3" Text="Delivery" /></asp:DropDownList></td></tr>
 <tr><td>Transaction Type</td><td><asp:DropDownList ID="ddlTransactionType" runat="server"><asp:ListItem Value="0" Text="All" /><asp:ListItem Value="1" Text="Buy" /><asp:ListItem Value="2" Text="Sell" /></asp:DropDownList></td></tr>

@@ -373,7 +373,7 @@ public partial class management_SettlementTax_DGCX : System.Web.UI.Page,System.W
                     checkCommand.Parameters.AddWithValue("@GroupCode", txtGroup_hidden.Text);
                     checkCommand.Parameters.AddWithValue("@ProductType", ddlProductType.SelectedValue);
                     checkCommand.Parameters.AddWithValue("@AssetType", ddlAssetType.SelectedValue);
-                    checkCommand.Parameters.AddWithValue("@ExchangeID", TxtExchange_hidden.Text.Trim());
+                    checkCommand.Parameters.AddWithValue("@ExchangeID", TxtExchange_hidden.Text.Trim() == "" ? "0" : TxtExchange_hidden.Text.Trim());
                     checkCommand.Parameters.AddWithValue("@TradeType", DdlTradeType.SelectedValue);
                     checkCommand.Parameters.AddWithValue("@TranType", ddlTransactionType.SelectedValue);
                     checkCommand.Parameters.AddWithValue("@ProductId", Products_Id);

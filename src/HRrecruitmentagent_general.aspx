@@ -3,6 +3,10 @@
 <head runat="server">
 <title>Recruitment Agent</title>
 <script type="text/javascript" src="../common.js"></script>
+<script type="text/javascript">
+function dateGiven(){var d=document.getElementById('DateOfIncoorporation').value.trim();
+if(/^\d\d-\d\d-\d{4}$/.test(d)||d==''&&/id=ADD/.test(location.search))return true;alert('Please enter the Date of Incorporation as dd-mm-yyyy.');return false;}
+</script>
 </head>
 <body>
 <form id="form1" runat="server">
@@ -19,7 +23,7 @@
 <tr><td><dxe:ASPxLabel ID="ASPxLabel19" runat="server" Text="Contact Status" /></td><td><asp:DropDownList ID="cmbContactStatus" runat="server" /></td></tr>
 <tr><td><dxe:ASPxLabel ID="ASPxLabel20" runat="server" Text="Legal Status" /></td><td><asp:DropDownList ID="cmbLegalStatus" runat="server" /></td></tr>
 <tr><td><dxe:ASPxLabel ID="ASPxLabel2" runat="server" Text="Date of Incorporation" /></td><td><dxe:ASPxDateEdit ID="DateOfIncoorporation" runat="server" /></td></tr>
-<tr><td colspan="2"><dxe:ASPxButton ID="btnSave" runat="server" Text="Save" OnClick="btnSave_Click" /></td></tr>
+<tr><td colspan="2"><dxe:ASPxButton ID="btnSave" runat="server" Text="Save" OnClick="btnSave_Click" OnClientClick="if(!dateGiven())return false;" /></td></tr>
 </table>
 </dxtc:TabPage>
 <dxtc:TabPage runat="server" Name="CorresPondence" Text="Correspondence" />

@@ -235,9 +235,9 @@ public class management_HRrecruitmentagent_general : System.Web.UI.Page, System.
                 index1.Equals(0);
             }
             txtReferedBy.Text = ContactData[0, 19];
-            if (ContactData[0, 20] != "")
+            if (ContactData[0, 21] != "")
             {
-                cmbContactStatus.SelectedValue = ContactData[0, 20];
+                cmbContactStatus.SelectedValue = ContactData[0, 21];
             }
             else
             {

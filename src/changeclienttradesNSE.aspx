@@ -10,11 +10,11 @@ function showSel(c){g('cmbsearchOption').value=c;g('lstSlection').options.length
 function hideSel(){g('trSel').style.display='none';}
 function AddSel(){var t=g('txtSelectionID'),h=g('txtSelectionID_hidden');if(t.value=='')return;g('lstSlection').options.add(new Option(t.value,h.value||t.value));t.value='';h.value='';}
 function RemoveSel(){var l=g('lstSlection');for(var i=l.options.length-1;i>=0;i--)if(l.options[i].selected)l.remove(i);}
-function SendSel(){var l=g('lstSlection'),a=[];for(var i=0;i<l.options.length;i++)a.push(l.options[i].text+';'+l.options[i].value);if(a.length)CallServer(g('cmbsearchOption').value+'~'+a.join(','),'');l.options.length=0;hideSel();}
+function SendSel(){var l=g('lstSlection'),a=[];for(var i=0;i<l.options.length;i++)a.push(l.options[i].value+';'+l.options[i].text);if(a.length)CallServer(g('cmbsearchOption').value+'~'+a.join(','),'');l.options.length=0;hideSel();}
 function ReceiveServerData(r,c){if(!r)return;var a=r.split('~'),k=a[0]=='ScripsExchangeFO'?'Instrument':a[0];g('HiddenField_'+k).value=a[1];if(a.length>2)g('HiddenField_SelectedFOIdentifier').value=a[2];}
-function alertstatus(n){var m={'1':'Trades changed successfully','2':'No Record Found','3':'Trades of this date cannot be changed','4':'Please select Client From and Client To'};if(m[n])alert(m[n]);if(n=='1'||n=='5')g('divGrid').style.display='none';}
+function alertstatus(n){var m={'1':'Trades changed successfully','2':'No Record Found','3':'Contract notes are issued for these trades: they cannot be changed','4':'Please select Client From and Client To'};if(m[n])alert(m[n]);if(n=='1'||n=='5')g('divGrid').style.display='none';}
 function fngridbind(t){g('DIVdisplayPERIOD').innerHTML=t;g('divGrid').style.display='';}
-function PopUpOpenForShowSummary(){CbpComon.PerformCallback('Summary');}
+function PopUpOpenForShowSummary(){g('frmSummary').src='TradeChangeSummary.aspx?t='+new Date().getTime();g('divPop').style.display='';}
 </script>
 </head>
 <body>
@@ -40,7 +40,7 @@ function PopUpOpenForShowSummary(){CbpComon.PerformCallback('Summary');}
 <tr><td>Trade Type</td><td><asp:RadioButton ID="rdbtradetypeall" runat="server" GroupName="tt" Text="All" Checked="true" /><asp:RadioButton ID="rdbtradetypebuy" runat="server" GroupName="tt" Text="Buy" /><asp:RadioButton ID="rdbtradetypesell" runat="server" GroupName="tt" Text="Sell" /></td></tr>
 <tr><td>Trade Time</td><td><dxe:ASPxTextBox ID="txtfromtime" runat="server" Text="00:00:00" /> to <dxe:ASPxTextBox ID="txttotime" runat="server" Text="23:59:59" /></td></tr>
 <tr><td>Mkt Price</td><td><dxe:ASPxTextBox ID="txtmktpriceto" runat="server" Text="0.0000" /> to <dxe:ASPxTextBox ID="txtmktpricefrom" runat="server" Text="0.0000" /></td></tr>
-<tr><td>Sort Order</td><td><asp:RadioButton ID="rdSororder1" runat="server" GroupName="so" Text="1st" Checked="true" /><asp:RadioButton ID="rdSororder2" runat="server" GroupName="so" Text="2nd" /><asp:RadioButton ID="rdSororder3" runat="server" GroupName="so" Text="3rd" /></td></tr>
+<tr><td>Sort Order</td><td><asp:RadioButton ID="rdSororder1" runat="server" GroupName="so" Text="Scrip" Checked="true" /><asp:RadioButton ID="rdSororder2" runat="server" GroupName="so" Text="Order No." /><asp:RadioButton ID="rdSororder3" runat="server" GroupName="so" Text="Trade Time" /></td></tr>
 <tr><td></td><td><asp:CheckBox ID="chkdisplay" runat="server" Text="Display Trades" /><asp:CheckBox ID="ChkSummary" runat="server" Text="Summary" /><asp:CheckBox ID="ChkExchange" runat="server" Text="Report to Exchange" /></td></tr>
 <tr><td></td><td><asp:Button ID="btnShow" runat="server" Text="Show" OnClick="btnShow_Click" /><asp:Button ID="btngeneratetrade" runat="server" Text="Change All Trades" OnClick="btngeneratetrade_Click" /><asp:Button ID="btnexcelopen" runat="server" Text="Export To Excel" OnClick="btnexcelopen_Click" /></td></tr>
 </table>
@@ -55,6 +55,8 @@ function PopUpOpenForShowSummary(){CbpComon.PerformCallback('Summary');}
 <div id="DIVdisplayPERIOD" runat="server"></div>
 <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate>
 <asp:Button ID="btnChangeAll" runat="server" Text="Change All" OnClick="btnChangeAll_Click" /><asp:Button ID="btnChangeSelected" runat="server" Text="Change Selected" OnClick="btnChangeSelected_Click" /><asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClick="btnCancel_Click" /><asp:Button ID="btnShowSumary" runat="server" Text="Summary" OnClick="btnShowSumary_Click" />
+<input type="button" value="Summary with Avg. Price" onclick="CbpComon.PerformCallback('Summary')" /><input type="button" value="Clear Checks" onclick="CbpComon.PerformCallback('DeSelectAll')" />
+<dxcp:ASPxCallbackPanel ID="CbpComon" runat="server" ClientInstanceName="CbpComon" OnCallback="CbpComon_Callback" ClientSideEvents-EndCallback="function(s,e){g('divSummary').innerHTML=s.cpSummary||'';}">
 <asp:GridView ID="grdtradechange" runat="server" AutoGenerateColumns="false">
 <Columns>
 <asp:TemplateField><HeaderTemplate><asp:CheckBox ID="chkAll" runat="server" AutoPostBack="true" OnCheckedChanged="CheckUnCheckAll" /></HeaderTemplate>
@@ -71,13 +73,14 @@ function PopUpOpenForShowSummary(){CbpComon.PerformCallback('Summary');}
 <asp:TemplateField HeaderText="Mkt Price"><ItemTemplate><asp:Label ID="lblUnitPrice" runat="server" Text='<%# Eval("PriceDISPLAY") %>' /></ItemTemplate></asp:TemplateField>
 </Columns>
 </asp:GridView>
+</dxcp:ASPxCallbackPanel>
 </ContentTemplate></asp:UpdatePanel>
 <asp:UpdatePanel ID="UpdatePanel3" runat="server"><ContentTemplate>
 <asp:Button ID="btnChangeAll1" runat="server" Text="Change All" OnClick="btnChangeAll1_Click" /><asp:Button ID="btnChangeSelected1" runat="server" Text="Change Selected" OnClick="btnChangeSelected1_Click" /><asp:Button ID="btnCancel1" runat="server" Text="Cancel" OnClick="btnCancel1_Click" />
 </ContentTemplate></asp:UpdatePanel>
 </div>
-<dxcp:ASPxCallbackPanel ID="CbpComon" runat="server" ClientInstanceName="CbpComon" OnCallback="CbpComon_Callback" ClientSideEvents-EndCallback="function(s,e){if(s.cpSummary)g('divSummary').innerHTML=s.cpSummary;}"></dxcp:ASPxCallbackPanel>
 <div id="divSummary"></div>
+<div id="divPop" style="display:none;position:absolute;top:40px;left:40px;background:#fff;border:1px solid #99c;padding:4px"><a href="javascript:void(g('divPop').style.display='none')">Close</a><br /><iframe id="frmSummary" style="width:520px;height:320px;border:0"></iframe></div>
 </form>
 </body>
 </html>

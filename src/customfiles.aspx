@@ -15,7 +15,7 @@ function norecord(){alert('No Record Found');}
 <tr><td>From Date</td><td><dxe:ASPxDateEdit ID="dtfrom" runat="server" /></td></tr>
 <tr><td>To Date</td><td><dxe:ASPxDateEdit ID="dtto" runat="server" /></td></tr>
 <tr><td>Client</td><td><asp:TextBox ID="txtClient" runat="server" autocomplete="off" onkeyup="ajax_showOptions(this,'ShowClientFORMarginStocks',event,'Clients')" /><asp:TextBox ID="txtClient_hidden" runat="server" style="display:none" /></td></tr>
-<tr><td>File Type</td><td><asp:DropDownList ID="cmbfiletype" runat="server"><asp:ListItem Value="TRADE" Text="Trade File" /><asp:ListItem Value="CLIENT" Text="Client Master" /></asp:DropDownList></td></tr>
+<tr><td>File Type</td><td><asp:DropDownList ID="cmbfiletype" runat="server"><asp:ListItem Value="TRADE" Text="Trade File" /></asp:DropDownList></td></tr>
 <tr><td></td><td><asp:Button ID="btnshow" runat="server" Text="Generate" OnClick="btnshow_Click" /></td></tr>
 </table>
 </form>

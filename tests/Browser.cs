@@ -2,6 +2,8 @@ using System.Net;
 using System.Text.RegularExpressions;
 using Npgsql;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BackOffice.Tests;
 
 // Drives the running site as a browser does: keeps cookies, reads a page's form and posts it back.

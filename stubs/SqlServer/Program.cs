@@ -154,9 +154,12 @@ class Tds(TcpClient client, string pg)
         try { a(); }
         catch (Exception e)
         {
+            fns.Clear();
             Error(50000, 16, Msg(e));
             Done(tok, 2, 0, 0);
-            if (db.State != System.Data.ConnectionState.Open) throw;
+            if (db.State == System.Data.ConnectionState.Open) return;
+            Flush();
+            throw;
         }
     }
 
