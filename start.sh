@@ -9,9 +9,9 @@ mkdir -p $RUN Upload Documents && mkdir -p -m 1777 /tmp/backoffice-import
 dotnet build BackOffice.csproj -v q -nologo
 dotnet build stubs/SqlServer -c Release -v q -nologo
 for p in $RUN/*.pid; do [ -f "$p" ] && kill $(cat "$p") 2>/dev/null || true; rm -f "$p"; done
-pg_ctlcluster 15 main start 2>/dev/null || true
+pg_ctlcluster 15 main start >/dev/null 2>&1 || true
 until pg_isready -q -h 127.0.0.1; do sleep 1; done
-export PGPASSWORD=backoffice
+export PGPASSWORD=backoffice PGOPTIONS=--client-min-messages=warning
 if [ "$RESET" = 1 ]; then su postgres -c "dropdb --if-exists --force backoffice" >/dev/null; fi
 if ! su postgres -c "psql -tAc \"select 1 from pg_roles where rolname='backoffice'\"" | grep -q 1; then
   su postgres -c "psql -qc \"create role backoffice login superuser password 'backoffice'\""

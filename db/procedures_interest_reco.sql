@@ -20,9 +20,6 @@ begin
       order by JournalVoucher_ID;
     delete from Trans_JournalVoucher where JournalVoucher_VoucherNumber in (select vno from interest_result);
   else
-    if exists (select 1 from Trans_JournalVoucher where JournalVoucher_SourceFile = src and JournalVoucher_CompanyID = COMPANY_ID and JournalVoucher_SegmentID = SegmentId and JournalVoucher_Currency = Currency) then
-      raise exception 'Vouchers of file % were generated already: delete them first', src;
-    end if;
     for r in select f from regexp_split_to_table(pg_read_file(FilePath), '\r?\n') with ordinality t(l, n), regexp_split_to_array(trim(l), '\s*,\s*') f where n > 1 and trim(l) <> '' order by n loop
       begin d := case when r.f[1] ~ '^\d{1,2}-\d{1,2}-\d{4}$' then to_date(r.f[1], 'DD-MM-YYYY') end; exception when others then d := null; end;
       ndr := case when coalesce(r.f[3], '') = '' then 0 when r.f[3] ~ '^\d+(\.\d+)?$' then r.f[3]::numeric end;

@@ -2,7 +2,7 @@
 insert into tbl_master_user (user_name, user_loginid, user_password) values ('Administrator', 'admin', encode(sha256('admin'), 'hex'));
 insert into tbl_master_company (cmp_internalId, cmp_Name) values ('COM0000001', 'Demo Broking Ltd');
 insert into tbl_master_segment values (1, 'NSE-CM'), (2, 'NSE-FO'), (3, 'NSE-CDX'), (4, 'DGCX-COMM'), (9, 'NSDL'), (10, 'CDSL');
-insert into Tbl_Master_CompanyExchange values (11, 'COM0000001', 1, 'CM', 'TM', '10001', 1), (12, 'COM0000001', 2, 'FO', 'TM', '10001', 2), (13, 'COM0000001', 3, 'CDX', 'TM', '10001', 19), (14, 'COM0000001', 4, 'COMM', 'TM', 'DG0001', 47), (15, 'COM0000001', 9, 'DP', 'NSDL', '15', null), (16, 'COM0000001', 10, 'DP', 'CDSL', '16', null);
+insert into Tbl_Master_CompanyExchange values (11, 'COM0000001', 1, 'CM', 'TM', '10001', 1), (12, 'COM0000001', 2, 'FO', 'TM', '10001', 2), (13, 'COM0000001', 3, 'CDX', 'TM', '10001', 19), (14, 'COM0000001', 4, 'COMM', 'TM', 'DG0001', 47), (15, 'COM0000001', 9, 'DP', 'NSDL', '15', 9), (16, 'COM0000001', 10, 'DP', 'CDSL', '16', 10);
 insert into tbl_master_pageaccess select 1, unnest(array['Assetmapping.aspx', 'Closingrateiframe.aspx', 'DGCX.aspx', 'Exch_Product_Details.aspx', 'FXRateEntryRootPopup.aspx', 'HRrecruitmentagent_general.aspx', 'RebuildCommCurrency.aspx', 'Reco_OrbisTrades.aspx', 'cdslBPList.aspx', 'changeclienttradesNSE.aspx', 'customfiles.aspx', 'dpacc.aspx', 'frmImportNsdlISIN.aspx', 'frm_ImportXSD0n.aspx']);
 insert into tbl_master_companyDp values ('COM0000001', 'IN300001', 'NSDL'), ('COM0000001', '12000001', 'CDSL');
 insert into Master_Settlements select y || '001', t, s, y || '-' || (y::int + 1), current_date, current_date

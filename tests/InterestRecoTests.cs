@@ -50,7 +50,6 @@ public class InterestRecoTests
         Assert.Equal(("31-03-2025", "C0001 - Rahul Kumar Sharma", 1250.5, "Generated"), (s.Cell("B4").GetString(), s.Cell("C4").GetString(), s.Cell("E4").GetDouble(), s.Cell("G4").GetString()));
         Assert.Equal((310.0, "Invalid date", "Client not found", "Give either a debit or a credit amount"), (s.Cell("F5").GetDouble(), s.Cell("G6").GetString(), s.Cell("G7").GetString(), s.Cell("G8").GetString()));
 
-        Assert.Contains("Vouchers of file IrTest were generated already", Interest("G").Html);
         b = Interest("D");
         Assert.Contains("2 interest voucher(s) deleted", b.Html);
         Assert.Equal(0L, Vouchers());
