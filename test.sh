@@ -2,7 +2,7 @@
 # Installs what is missing, starts the site on a fresh database and runs the tests against it over HTTP.
 set -e
 cd "$(dirname "$0")"
-if ! command -v mono >/dev/null || ! command -v nginx >/dev/null || ! command -v fastcgi-mono-server4 >/dev/null || ! command -v pg_ctlcluster >/dev/null; then
+if ! command -v mono >/dev/null || ! command -v nginx >/dev/null || ! command -v fastcgi-mono-server4 >/dev/null || [ ! -x /usr/lib/postgresql/15/bin/postgres ]; then
   apt-get update -q && DEBIAN_FRONTEND=noninteractive apt-get install -y -q mono-complete nginx mono-fastcgi-server4 postgresql >/dev/null
 fi
 RESET=1 ./start.sh
