@@ -8,7 +8,6 @@ var editwin = { close: function () { document.getElementById('frame').src = 'abo
 function PopulateGrid(id) { }
 function URL() { window.location.href = '/Default.aspx'; }
 function openPage(page, query) { document.getElementById('frame').src = '/Default.aspx?go=' + encodeURIComponent(page) + '&q=' + encodeURIComponent(query || ''); }
-
 </script>
 </head>
 <body>

@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Security.Cryptography;
@@ -20,14 +19,10 @@ public partial class _Default : System.Web.UI.Page
 
     static DataTable Query(string sql, params object[] values)
     {
-        DataTable dt = new DataTable();
-        using (SqlDataAdapter adapter = new SqlDataAdapter(sql, ConfigurationManager.AppSettings["DBConnectionDefault"]))
-        {
-            for (int i = 0; i < values.Length; i++)
-                adapter.SelectCommand.Parameters.AddWithValue("@p" + i, values[i]);
-            adapter.Fill(dt);
-        }
-        return dt;
+        SqlParameter[] parameters = new SqlParameter[values.Length];
+        for (int i = 0; i < values.Length; i++)
+            parameters[i] = new SqlParameter("@p" + i, values[i]);
+        return new DBEngine(string.Empty).GetDataTable(sql, parameters);
     }
 
     protected void Page_Load(object sender, EventArgs e)

@@ -16,14 +16,6 @@ public class DBEngine
         connectionString = string.IsNullOrEmpty(connection) ? ConfigurationManager.AppSettings["DBConnectionDefault"] : connection;
     }
 
-    public DataTable GetDataTable(string sql)
-    {
-        DataTable dt = new DataTable();
-        using (SqlDataAdapter adapter = new SqlDataAdapter(sql, connectionString))
-            adapter.Fill(dt);
-        return dt;
-    }
-
     public DataTable GetDataTable(string sql, params SqlParameter[] parameters)
     {
         DataTable dt = new DataTable();
@@ -128,17 +120,8 @@ public class DBEngine
     {
         HttpContext context = HttpContext.Current;
         object user = context.Session["userid"];
-        int granted = 0;
-        if (user != null)
-            using (SqlConnection con = new SqlConnection(connectionString))
-            using (SqlCommand cmd = new SqlCommand("select count(*) from tbl_master_pageaccess where pa_userid=@user and lower(pa_page)=lower(@page)", con))
-            {
-                cmd.Parameters.AddWithValue("@user", Convert.ToInt32(user));
-                cmd.Parameters.AddWithValue("@page", System.IO.Path.GetFileName(new Uri(url).AbsolutePath));
-                con.Open();
-                granted = Convert.ToInt32(cmd.ExecuteScalar());
-            }
-        if (granted == 0)
+        if (user == null || Convert.ToInt32(GetDataTable("select count(*) from tbl_master_pageaccess where pa_userid=@user and lower(pa_page)=lower(@page)",
+                new SqlParameter("@user", Convert.ToInt32(user)), new SqlParameter("@page", System.IO.Path.GetFileName(new Uri(url).AbsolutePath))).Rows[0][0]) == 0)
             context.Response.Redirect("~/Default.aspx", true);
     }
 }

@@ -8,30 +8,23 @@ namespace DevExpress.Web.ASPxEditors
 {
     public class ASPxTextBox : TextBox
     {
-        public string ClientInstanceName { get; set; }
-        public bool ClientEnabled { get { return !ReadOnly; } set { ReadOnly = !value; } }
         public object Value { get { return Text; } set { Text = Convert.ToString(value); } }
     }
 
     public class ASPxLabel : Label
     {
-        public string ClientInstanceName { get; set; }
     }
 
     public class ASPxButton : Button
     {
-        public string ClientInstanceName { get; set; }
     }
 
     public class ASPxCheckBox : CheckBox
     {
-        public string ClientInstanceName { get; set; }
     }
 
     public class ASPxComboBox : DropDownList
     {
-        public string ClientInstanceName { get; set; }
-
         public bool ClientEnabled
         {
             get { return (bool?)ViewState["ClientEnabled"] ?? true; }
