@@ -23,7 +23,7 @@ function CallAjax(obj, method, evt, query) {
         x.responseText.split('\n').forEach(function (row) {
             var c = row.split('\t'), item = document.createElement('div');
             item.textContent = c[0];
-            item.onmousedown = function () { obj.value = obj.acText = c[2] || c[0]; if (hidden) hidden.value = c[1]; acHide(); };
+            item.onmousedown = function () { obj.value = obj.acText = c[0]; if (hidden) hidden.value = c[1]; acHide(); };
             acBox.appendChild(item);
         });
         document.body.appendChild(acBox);

@@ -26,8 +26,8 @@ end $$;
 create or replace function customfiles_trades(companyid varchar, segment int, fromdate timestamp, todate timestamp, clients text)
 returns table (TradeDate timestamp, TradeNumber varchar, Ucc varchar, ClientID varchar, Symbol varchar, BuySell varchar, Quantity numeric, Price numeric) language sql as $$
   select * from (
-    select ExchangeTrades_TradeDate, ExchangeTrades_TradeNumber, ExchangeTrades_CustomerUcc, ExchangeTrades_CustomerID, Equity_TickerSymbol, ExchangeTrades_BuySell, ExchangeTrades_Quantity, ExchangeTrades_UnitPrice
-    from Trans_ExchangeTrades left join Master_Equity on Equity_SeriesID = ExchangeTrades_ProductSeriesID where ExchangeTrades_CompanyID = companyid and ExchangeTrades_Segment = segment
+    select ExchangeTrades_TradeDate, ExchangeTrades_TradeNumber, ExchangeTrades_CustomerUcc, coalesce(CustomerTrades_CustomerID, ExchangeTrades_CustomerID), Equity_TickerSymbol, ExchangeTrades_BuySell, ExchangeTrades_Quantity, ExchangeTrades_UnitPrice
+    from Trans_ExchangeTrades left join Trans_CustomerTrades on CustomerTrades_ExchangeTradesID = ExchangeTrades_ID left join Master_Equity on Equity_SeriesID = ExchangeTrades_ProductSeriesID where ExchangeTrades_CompanyID = companyid and ExchangeTrades_Segment = segment
     union all
     select ComExchangeTrades_TradeDate, ComExchangeTrades_TradeNumber, ComExchangeTrades_CustomerUcc, ComExchangeTrades_CustomerID, Equity_TickerSymbol, ComExchangeTrades_BuySell, ComExchangeTrades_Quantity, ComExchangeTrades_UnitPrice
     from Trans_ComExchangeTrades left join Master_Equity on Equity_SeriesID = ComExchangeTrades_ProductSeriesID where ComExchangeTrades_CompanyID = companyid and ComExchangeTrades_Segment = segment) t(d, n, u, c, s, b, q, p)

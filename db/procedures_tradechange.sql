@@ -1,5 +1,4 @@
--- Change of client trades (changeclienttradesNSE): customer trades made of exchange trades, change log, sample trades, procedures.
-create table if not exists Trans_CustomerTrades (CustomerTrades_ID serial primary key, CustomerTrades_ExchangeTradesID int, CustomerTrades_CustomerID varchar, CustomerTrades_ContractNoteNumber varchar);
+-- Change of client trades (changeclienttradesNSE): change log, sample trades, procedures.
 create table if not exists Trans_TradeChangeLog (TradeChangeLog_ID serial primary key, TradeChangeLog_CustomerTradesID int, TradeChangeLog_FromClient varchar, TradeChangeLog_ToClient varchar,
   TradeChangeLog_RptToExchange boolean, TradeChangeLog_CreateUser int, TradeChangeLog_CreateDateTime timestamp default localtimestamp);
 

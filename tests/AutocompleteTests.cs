@@ -74,9 +74,9 @@ public class AutocompleteTests
             foreach (var (criterion, value) in new[] { ("OrdernoCriteria", "ACO91"), ("TerminalIdCriteria", "ACT91"), ("CTCLIdCriteria", "ACC91"), ("CliCustomerucc", "ACU91") })
                 Assert.Equal([[value, value]], List(b, "ShowClientFORMarginStocks", criterion, value[..4]));
             string series = Browser.Scalar("select equity_seriesid::text from master_equity where equity_tickersymbol='USDINR'").ToString();
-            Assert.Equal([["USDINR FUT", series, series]], List(b, "ShowClientFORMarginStocks", "ScripsExchange", "usd"));
+            Assert.Equal([["USDINR FUT", series]], List(b, "ShowClientFORMarginStocks", "ScripsExchange", "usd"));
             string product = Browser.Scalar("select products_id::text from master_products where products_shortname='USDINR'").ToString();
-            Assert.Equal([["US Dollar Indian Rupee [USDINR]", product, product]], List(b, "ShowClientFORMarginStocks", "Product", "usd"));
+            Assert.Equal([["US Dollar Indian Rupee [USDINR]", product]], List(b, "ShowClientFORMarginStocks", "Product", "usd"));
         }
         finally
         {

@@ -1,3 +1,4 @@
+using System.Net;
 using System.Text.RegularExpressions;
 using ClosedXML.Excel;
 using Xunit;
@@ -31,6 +32,14 @@ select exchangetrades_id, exchangetrades_customerid, case when exchangetrades_tr
     static string Trades(Browser b) => string.Join(",", Regex.Matches(b.Html, "<td>(XT\\d)</td>").Select(m => m.Groups[1].Value));
 
     static string Row(Browser b, string trade) => Regex.Match(b.Html, "name=\"([^\"]*chkSelect)\"(?:(?!</tr>).)*<td>" + trade + "</td>", RegexOptions.Singleline).Groups[1].Value;
+
+    // Runs the page's own script on a bare stand-in for the document, as the browser runs it.
+    static Jint.Engine Script(Browser b)
+    {
+        var js = new Jint.Engine();
+        js.Execute("var e = {}, document = { getElementById: function (i) { return e[i] || (e[i] = { value: '', style: {}, options: [] }); } }; function alert() {}");
+        return js.Execute(Regex.Match(b.Html, "<script type=\"text/javascript\">(.*?)</script>", RegexOptions.Singleline).Groups[1].Value);
+    }
 
     static string Client(string trade) => (string)Browser.Scalar("select customertrades_customerid from trans_customertrades join trans_exchangetrades on exchangetrades_id = customertrades_exchangetradesid where exchangetrades_tradenumber = $1", trade);
 
@@ -84,6 +93,26 @@ select exchangetrades_id, exchangetrades_customerid, case when exchangetrades_tr
     }
 
     [Fact]
+    public void NothingFoundHidesTheGridOfTheEarlierShow()
+    {
+        var b = Open().Post("btnShow", Clients).Post("btnShow", [.. Clients, ("txtClientFrom_hidden", "TCX0000009")]);
+        Assert.Contains("alertstatus('2');", b.Html);
+        Assert.Equal("none", Script(b).Execute("fngridbind('');alertstatus('2')").Evaluate("g('divGrid').style.display").ToString());
+    }
+
+    [Fact]
+    public void FoAllAfterASelectionShowsEveryUnderlyingAndInstrumentAgain()
+    {
+        var b = Open("NSE-FO");
+        var js = Script(b);
+        foreach (var (fo, all) in new[] { ("rdbAssets", "rdbunderlyingall"), ("rdbscrips", "rdInstrumentAll") })
+        {
+            js.Execute("ReceiveServerData('Product~1,3~FUTSTK');" + WebUtility.HtmlDecode(Regex.Match(b.Html, "id=\"" + all + "\"[^>]*onclick=\"([^\"]*)\"").Groups[1].Value));
+            Assert.Equal("XT5,XT4", Trades(b.Post("btnShow", [.. Clients, ("fo", fo), ("HiddenField_SelectedFOIdentifier", js.Evaluate("g('HiddenField_SelectedFOIdentifier').value").ToString())])));
+        }
+    }
+
+    [Fact]
     public void ExcelSendsCompanyTitleRowsAndFooter()
     {
         var b = Open().Post("btnexcelopen", Clients);
@@ -112,6 +141,16 @@ select exchangetrades_id, exchangetrades_customerid, case when exchangetrades_tr
         Assert.DoesNotContain("alertstatus('1');", b.Post("btnChangeAll1").Html);
         Assert.Contains("alertstatus('1');", Open("NSE-FO").Post("btngeneratetrade", Clients).Html);
         Assert.Equal("TCX0000002|TCX0000002", Client("XT4") + "|" + Client("XT5"));
+    }
+
+    [Fact]
+    public void MovedTradesExportUnderTheirNewClient()
+    {
+        Assert.Contains("alertstatus('1');", Open().Post("btnShow", Clients).Post("btnChangeAll").Html);
+        string day = (string)Browser.Scalar("select to_char(exchangetrades_tradedate, 'DD-MM-YYYY') from trans_exchangetrades where exchangetrades_tradenumber = 'XT1'");
+        string File(string client) => Browser.SignedIn().Get("Default.aspx?go=customfiles.aspx&q=").Post("btnshow", ("dtfrom", day), ("dtto", day), ("txtClient_hidden", client), ("cmbfiletype", "TRADE")).Html;
+        Assert.Matches(",XT1,TX01,TCX0000002,.*\n.*,XT2,TX01,TCX0000002,.*\n.*,XT3,10001,TCX0000002,", File("TCX0000002"));
+        Assert.Contains("norecord();", File("TCX0000001"));
     }
 
     [Fact]
