@@ -40,11 +40,17 @@ public partial class management_Assetmapping : System.Web.UI.Page
     {
         DataTable dt = oDBEngine.GetDataTable("select * from config_AssetMap where assetmap_id='" + SqlText(id) + "'");
         string[,] currency = oDBEngine.GetFieldValue("Master_Currency", "isnull(rtrim(Currency_Name),'')+' ['+isnull(rtrim(Currency_AlphaCode),'')+']',Currency_id", "Currency_id='" + dt.Rows[0]["AssetMap_QuoteCurrency"].ToString() + "'", 2);
-        txtcurrency.Text = currency[0, 0].ToString().Trim();
-        txtcurrency_hidden.Text = currency[0, 1].ToString().Trim();
+        if (currency[0, 0] != "n")
+        {
+            txtcurrency.Text = currency[0, 0].ToString().Trim();
+            txtcurrency_hidden.Text = currency[0, 1].ToString().Trim();
+        }
         string[,] exchangeown = oDBEngine.GetFieldValue("Master_Exchange", "isnull(rtrim(Exchange_shortname),''),Exchange_id", "Exchange_id='" + dt.Rows[0]["AssetMap_Exchange"].ToString() + "'", 2);
-        txtexchange.Text = exchangeown[0, 0].ToString().Trim();
-        txtexchange_hidden.Text = exchangeown[0, 1].ToString().Trim();
+        if (exchangeown[0, 0] != "n")
+        {
+            txtexchange.Text = exchangeown[0, 0].ToString().Trim();
+            txtexchange_hidden.Text = exchangeown[0, 1].ToString().Trim();
+        }
         string[,] products = oDBEngine.GetFieldValue("Master_Products", "isnull(rtrim(Products_Name),'')+' ['+isnull(rtrim(Products_ShortName),'')+']',Products_ID", "Products_ID='" + dt.Rows[0]["AssetMap_ProductID"].ToString() + "'", 2);
         if (products[0, 0] != "n")
         {

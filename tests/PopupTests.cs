@@ -55,6 +55,18 @@ public class PopupTests
         Assert.Equal(1L, Count("select count(*) from config_assetmap where assetmap_id=$1 and assetmap_mcxcode='MC1' and assetmap_aarnacode='AA1' and assetmap_broker='BRK0000001'", id));
     }
 
+    [Fact]
+    public void AssetMappingSavedWithoutCurrencyOpensEmptyAndSavesAgain()
+    {
+        Browser.Scalar("delete from config_assetmap where assetmap_code like 'T7%'");
+        var b = Open("DGCX-COMM", "Assetmapping.aspx", "id=Add").Post("btnYes", [.. Asset, ("txtcurrency", ""), ("txtcurrency_hidden", ""), ("txtastcode", "T7N")]);
+        int id = (int)Browser.Scalar("select assetmap_id from config_assetmap where assetmap_code='T7N' and assetmap_quotecurrency=''");
+        b.Get("src/Assetmapping.aspx?id=" + id);
+        Assert.Contains("<input type=\"text\" name=\"txtcurrency\" id", b.Html);
+        Assert.Contains("alert('Successfully Saved')", b.Post("btnYes", ("txtqlot", "30")).Html);
+        Assert.Equal(1L, Count("select count(*) from config_assetmap where assetmap_id=$1 and assetmap_quotecurrency='' and assetmap_pricelot='30'", id));
+    }
+
     static readonly (string, string)[] Fx = [("txtFromCurrency", "US Dollar [USD]"), ("txtFromCurrency_hidden", "2~USD"), ("txtToCurrency", "Indian Rupee [INR]"), ("txtToCurrency_hidden", "1~INR"), ("txtFXRate", "83.25")];
 
     [Fact]

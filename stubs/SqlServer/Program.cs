@@ -28,7 +28,7 @@ class Tds(TcpClient client, string pg)
 {
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
     static readonly byte[] Coll = [0x09, 0x04, 0xD0, 0x00, 0x34];
-    static readonly Regex Quoted = new(@"'(?:[^']|'')*'|""[^""]*""|--[^\n]*|/\*.*?\*/|\[([^\]]*)\]", RegexOptions.Singleline);
+    static readonly Regex Quoted = new(@"(=\s*'')(?!')|'(?:[^']|'')*'|""[^""]*""|--[^\n]*|/\*.*?\*/|\[([^\]]*)\]", RegexOptions.Singleline);
     static readonly DateTime Base = new(1900, 1, 1);
     readonly NetworkStream s = client.GetStream();
     readonly MemoryStream o = new();
@@ -165,7 +165,7 @@ class Tds(TcpClient client, string pg)
 
     static string Msg(Exception e) => e is PostgresException pe ? pe.MessageText : e.Message;
 
-    static string Tr(string sql) => Quoted.Replace(sql, m => m.Groups[1].Success ? m.Groups[1].Value : m.Value);
+    static string Tr(string sql) => Quoted.Replace(sql, m => m.Groups[2].Success ? m.Groups[2].Value : m.Groups[1].Success ? m.Value + "::text " : m.Value);
 
     long Run(NpgsqlCommand cmd, byte tok)
     {

@@ -6,3 +6,9 @@ DO $$ BEGIN
   CREATE OPERATOR + (LEFTARG = text, RIGHTARG = text, FUNCTION = tsql_concat);
 EXCEPTION WHEN duplicate_function THEN NULL;
 END $$;
+-- The stand-in sends `= ''` as text: SQL Server compares an integer with '' as with 0.
+CREATE OR REPLACE FUNCTION tsql_int_eq_text(integer, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 = coalesce(nullif(trim($2), ''''), ''0'')::int';
+DO $$ BEGIN
+  CREATE OPERATOR = (LEFTARG = integer, RIGHTARG = text, FUNCTION = tsql_int_eq_text);
+EXCEPTION WHEN duplicate_function THEN NULL;
+END $$;
