@@ -20,7 +20,7 @@ public class FeeAgentTests
     public void AddingAFeeSavesItAndTheSameDateIsRefused()
     {
         NewFeeDate("2001-02-01");
-        var b = AddFee("01-02-2001", ("txtGroup", "Premium Brokerage[BG02]"), ("txtGroup_hidden", "BG02"), ("ddlAssetType", "COM"), ("ddlProductType", "FUT"), ("Scrip", "radScripSelected"),
+        var b = AddFee("01-02-2001", ("ddlsegment", "13"), ("txtGroup", "Premium Brokerage[BG02]"), ("txtGroup_hidden", "BG02"), ("ddlAssetType", "COM"), ("ddlProductType", "FUT"), ("Scrip", "radScripSelected"),
             ("TxtProduct_hidden", "1"), ("TxtExchange_hidden", "4"), ("DdlTradeType", "2"), ("ddlTransactionType", "1"), ("ddlcalculatedOn", "2"), ("DdlDecimalPoint", "3"), ("TxtMinAmount", "5"), ("TxtCurrency_hidden", "4"));
         Assert.Contains("<script>winclose();</script>", b.Html);
         Assert.Equal("14|BG02|COM|FUT|1|4|2|1|0.75|1|2|0|0|0|0|4|1|t", Browser.Scalar(FeeRow, "2001-02-01"));

@@ -96,6 +96,7 @@ public class PopupTests
     [InlineData("", "2", "INR", "1", "04-02-2001", "1", "Please Select From Currency.")]
     [InlineData("USD", "2", "", "1", "04-02-2001", "1", "Please Select To Currency.")]
     [InlineData("USD", "2", "INR", "1", "", "1", "Please Select Rate Date.")]
+    [InlineData("USD", "2", "INR", "1", "2011/07/32", "1", "Please Select Rate Date.")]
     [InlineData("USD", "2", "INR", "1", "04-02-2001", "", "Please Insert FX Rate.")]
     [InlineData("USD", "2", "USD", "2~USD", "04-02-2001", "1", "From Currency and To Currency can not be same.")]
     [InlineData("USD", "US Dollar", "INR", "1", "04-02-2001", "1", "Please Select Valid Currency.")]

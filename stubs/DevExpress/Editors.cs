@@ -1,5 +1,6 @@
 // Stand-in for the DevExpress ASPx editors (commercial, served by no registry): plain ASP.NET controls with the members the pages use.
 using System;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -34,8 +35,13 @@ namespace DevExpress.Web.ASPxEditors
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
             if (!ClientEnabled)
-                writer.AddAttribute("onmousedown", "return false");
+                writer.AddAttribute(HtmlTextWriterAttribute.Disabled, "disabled");
             base.AddAttributesToRender(writer);
+        }
+
+        protected override bool LoadPostData(string postDataKey, NameValueCollection postCollection)
+        {
+            return ClientEnabled && base.LoadPostData(postDataKey, postCollection);
         }
 
         public object Value
@@ -60,6 +66,14 @@ namespace DevExpress.Web.ASPxEditors
         }
 
         public bool ClientEnabled { get { return !ReadOnly; } set { ReadOnly = !value; } }
+
+        protected override bool LoadPostData(string postDataKey, NameValueCollection postCollection)
+        {
+            bool changed = base.LoadPostData(postDataKey, postCollection);
+            if (Value == null)
+                Text = "";
+            return changed;
+        }
 
         public object Value
         {
