@@ -347,8 +347,9 @@ public partial class management_SettlementTax_DGCX : System.Web.UI.Page,System.W
                 }
             }
 
-            catch
+            catch (Exception ex)
             {
+                Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript2", "<script>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
             }
         }
         //insert
@@ -388,7 +389,7 @@ public partial class management_SettlementTax_DGCX : System.Web.UI.Page,System.W
                         Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript21", "<script>ALERT('');</script>");
                         if (ddlRateType.SelectedItem != null)
                         {
-                            if (ddlRateType.SelectedItem.ToString() == "2") 
+                            if (ddlRateType.SelectedItem.Value == "2") 
                             {
                                 Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript2176", "<script>OnTaxChangedFromPage('2');</script>");
                             }
@@ -545,9 +546,9 @@ public partial class management_SettlementTax_DGCX : System.Web.UI.Page,System.W
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript2", "<script>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
             }
 
         }

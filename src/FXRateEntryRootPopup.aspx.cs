@@ -28,7 +28,7 @@ public partial class management_FXRateEntryRootPopup : System.Web.UI.Page
     #endregion
 
     #region "Page_Load"
-    protected void Page_preinit(object sender, EventArgs e)
+    protected void Page_PreInit(object sender, EventArgs e)
     {
         
         String[] para = new string[] { "null" };
@@ -195,7 +195,7 @@ public partial class management_FXRateEntryRootPopup : System.Web.UI.Page
             string val = id;     
             string strS;
             strS = "";
-            strS = "<script language='javascript'>window.opener.PopulateGrid('" + val + "');window.close();</script>";
+            strS = "<script language='javascript'>window.opener.PopulateGrid('" + HttpUtility.JavaScriptStringEncode(val) + "');window.close();</script>";
             
             ClientScript.RegisterStartupScript(GetType(), "JScript", strS);
             string msg = "";

@@ -5,7 +5,7 @@
 <script type="text/javascript" src="../common.js"></script>
 <script type="text/javascript">
 function dateGiven(){var d=document.getElementById('DateOfIncoorporation').value.trim();
-if(/^\d\d-\d\d-\d{4}$/.test(d)||d==''&&/id=ADD/.test(location.search))return true;alert('Please enter the Date of Incorporation as dd-mm-yyyy.');return false;}
+if(/^\d\d-\d\d-\d{4}$/.test(d)||d=='')return true;alert('Please enter the Date of Incorporation as dd-mm-yyyy.');return false;}
 </script>
 </head>
 <body>

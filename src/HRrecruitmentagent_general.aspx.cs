@@ -263,16 +263,17 @@ public class management_HRrecruitmentagent_general : System.Web.UI.Page, System.
         {
             DateTime CreateDate = objengine.GetDate();
             strQuery = CreateDate.ToString();
-            strQuery = "cnt_salutation=" + CmbSalutation.SelectedItem.Value + ",  cnt_firstName='" + EscapeSql(this.txtFirstName.Text) + "', cnt_shortName='" + EscapeSql(this.txtCode.Text) + "', cnt_branchId=" + cmbBranch.SelectedItem.Value + ",  cnt_DOB='" + this.DateOfIncoorporation.Value.ToString() + "',  cnt_legalStatus=" + cmbLegalStatus.SelectedItem.Value + ",  cnt_contactSource=" + cmbSource.SelectedItem.Value + ", cnt_referedBy='" + EscapeSql(txtReferedBy.Text) + "', cnt_contactType='" + Session["requesttype"].ToString() + "', cnt_contactStatus=" + cmbContactStatus.SelectedItem.Value + ", lastModifyDate ='" + strQuery + "', lastModifyUser=" + HttpContext.Current.Session["userid"];
+            strQuery = "cnt_salutation=" + CmbSalutation.SelectedItem.Value + ",  cnt_firstName='" + EscapeSql(this.txtFirstName.Text) + "', cnt_shortName='" + EscapeSql(this.txtCode.Text) + "', cnt_branchId=" + cmbBranch.SelectedItem.Value + ",  cnt_DOB='" + Convert.ToString(this.DateOfIncoorporation.Value) + "',  cnt_legalStatus=" + cmbLegalStatus.SelectedItem.Value + ",  cnt_contactSource=" + cmbSource.SelectedItem.Value + ", cnt_referedBy='" + EscapeSql(txtReferedBy.Text) + "', cnt_contactType='" + Session["requesttype"].ToString() + "', cnt_contactStatus=" + cmbContactStatus.SelectedItem.Value + ", lastModifyDate ='" + strQuery + "', lastModifyUser=" + HttpContext.Current.Session["userid"];
             objengine.SetFieldValue("tbl_master_contact", strQuery, " cnt_id=" + HttpContext.Current.Session["KeyVal"]);
 
         }
         else
         {
+            SqlConnection conn = null;
             try
             {
                 strConnection = System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"];
-                SqlConnection conn = new SqlConnection(strConnection);
+                conn = new SqlConnection(strConnection);
                 conn.Open();
                 SqlCommand SqlCmd = new SqlCommand("ContactInsert", conn);
                 SqlCmd.CommandType = CommandType.StoredProcedure;
@@ -357,6 +358,11 @@ public class management_HRrecruitmentagent_general : System.Web.UI.Page, System.
             catch
             {
                 this.Page.ClientScript.RegisterStartupScript(this.GetType(), "Script", "<script>alert('Code Already Exists !')</script>");
+            }
+            finally
+            {
+                if (conn != null)
+                    conn.Close();
             }
         }
     }

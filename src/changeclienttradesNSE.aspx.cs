@@ -183,7 +183,7 @@ public class management_changeclienttradesNSE : System.Web.UI.Page, System.Web.S
     }
     private string QuoteList(string list)
     {
-        if (string.IsNullOrEmpty(list)) return list;
+        if (string.IsNullOrEmpty(list)) return "NULL";
         string[] items = list.Split(',');
         for (int i = 0; i < items.Length; i++)
         {
@@ -340,7 +340,7 @@ public class management_changeclienttradesNSE : System.Web.UI.Page, System.Web.S
     {
 
         String time = "(CONVERT(VARCHAR(8), EXCHANGETRADES_TRADEENTRYTIME, 108) BETWEEN '" + SqlLiteralText(txtfromtime.Value.ToString().Trim()) + "' AND '" + SqlLiteralText(txttotime.Value.ToString().Trim()) + "' OR EXCHANGETRADES_TRADEENTRYTIME IS NULL)";
-        String Mktprice = "  ExchangeTrades_UnitPrice BETWEEN '" + SqlLiteralText(txtmktpriceto.Value.ToString().Trim()) + "' AND '" + SqlLiteralText(txtmktpricefrom.Value.ToString().Trim()) + "'";
+        String Mktprice = "  ExchangeTrades_UnitPrice BETWEEN '" + SqlLiteralText(txtmktpricefrom.Value.ToString().Trim()) + "' AND '" + SqlLiteralText(txtmktpriceto.Value.ToString().Trim()) + "'";
 
 
         using (SqlConnection con = new SqlConnection(System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"]))
@@ -726,7 +726,7 @@ public class management_changeclienttradesNSE : System.Web.UI.Page, System.Web.S
         bnf = " Trade Change From " + txtClientFrom.Text.ToString().Trim() + " To " + txtClientTo.Text.ToString().Trim() + " For " + oconverter.ArrangeDate2( (dtFor.Value).ToString());
         grdtradechange.DataSource = ds.Tables[0];
         grdtradechange.DataBind();
-        ScriptManager.RegisterStartupScript(this, this.GetType(), "fngridbind", "fngridbind('" + bnf + "');", true);
+        ScriptManager.RegisterStartupScript(this, this.GetType(), "fngridbind", "fngridbind('" + HttpUtility.JavaScriptStringEncode(bnf) + "');", true);
     }
     protected void btnCancel_Click(object sender, EventArgs e)
     {
@@ -822,8 +822,14 @@ public class management_changeclienttradesNSE : System.Web.UI.Page, System.Web.S
         objSqlCommand.Parameters.AddWithValue("@FROMCLIENT", txtClientFrom_hidden.Text.ToString());
         objSqlCommand.Parameters.AddWithValue("@TOCLIENT", txtClientTo_hidden.Text.ToString());
         objSqlCommand.CommandTimeout = 0;
-        funreturn = objSqlCommand.ExecuteNonQuery();
-        sqlCon.Close();
+        try
+        {
+            funreturn = objSqlCommand.ExecuteNonQuery();
+        }
+        finally
+        {
+            sqlCon.Close();
+        }
         if (funreturn > 0)
         {
             ScriptManager.RegisterStartupScript(this, this.GetType(), "alertstatus", "alertstatus('1');", true);

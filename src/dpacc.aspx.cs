@@ -34,6 +34,7 @@ public partial class management_dpacc : System.Web.UI.Page
         if (System.Web.HttpContext.Current.Session["userid"] == null)
         {
             ClientScript.RegisterStartupScript(GetType(), "SighOff", "<script>SignOff();</script>");
+            return;
         }
         if (!IsPostBack)
         {
@@ -41,9 +42,9 @@ public partial class management_dpacc : System.Web.UI.Page
             oDBEngine.AddDataToDropDownList(STDCode, ddlcmpgroup, "All");
             this.ddlcmpgroup.SelectedIndex = 0;
 
-            ShowForm();
-
             _DP=(oDBEngine.GetFieldValue("Tbl_Master_CompanyExchange","exch_membershipType","exch_TMCODE='"+Session["UserSegID"].ToString()+"'",1))[0,0];
+
+            ShowForm();
             
             oGenericMethod = new GenericMethod();
             string myval = Session["LastCompany"].ToString();
@@ -158,8 +159,8 @@ public partial class management_dpacc : System.Web.UI.Page
 
                 string UpdateQuery = "SpecialDPAccount_DPID='" + dpid + "',SpecialDPAccount_Groupcode='" + group + "', SpecialDPAccount_DPName='" + dpname +
                                      "',SpecialDPAccount_AccountID='" + accid + "', SpecialDPAccount_CMBPID='" + cmbpid + "',SpecialDPAccount_AccountName='" + accname +
-                                     "',SpecialDPAccount_CMCode='" + cmcode + "', SpecialDPAccount_TMCode='" + tmcode + "',SpecialDPAccount_CreateUser=" + createuser +
-                                     ",SpecialDPAccount_ModifyUser='" + lastmodifyuser + "',SpecialDPAccount_ModifyDateTime='" + modifydate + "'";
+                                     "',SpecialDPAccount_CMCode='" + cmcode + "', SpecialDPAccount_TMCode='" + tmcode +
+                                     "',SpecialDPAccount_ModifyUser='" + lastmodifyuser + "',SpecialDPAccount_ModifyDateTime='" + modifydate + "'";
 
                 string[,] COmpany = oDBEngine.GetFieldValue("Master_SpecialDPAccount", "SpecialDPAccount_DPID,SpecialDPAccount_AccountID,SpecialDPAccount_CMBPID", " SpecialDPAccount_ID !=" + int.Parse(System.Web.HttpContext.Current.Session["KeyVal"].ToString()), 3);
                 for (int i = 0; i < COmpany.Length / 3; i++)
@@ -177,13 +178,13 @@ public partial class management_dpacc : System.Web.UI.Page
             }
             else
             {
-
+                SqlConnection Conn = null;
                 try
                 {
                     createdate = oDBEngine.GetDate().ToString();
                     Session["cdate"] = createdate;
                     string strConnection = ConfigurationSettings.AppSettings["DBConnectionDefault"];
-                    SqlConnection Conn = new SqlConnection(strConnection);
+                    Conn = new SqlConnection(strConnection);
                     Conn.Open();
                     SqlCommand myCommand = new SqlCommand("DPAccountInsert", Conn);
                     myCommand.CommandType = CommandType.StoredProcedure;
@@ -277,6 +278,12 @@ public partial class management_dpacc : System.Web.UI.Page
                 }
                 catch (Exception e2)
                 {
+                    ClientScript.RegisterStartupScript(GetType(), "JScript2", "<script>alert('" + HttpUtility.JavaScriptStringEncode(e2.Message) + "')</script>");
+                }
+                finally
+                {
+                    if (Conn != null)
+                        Conn.Close();
                 }
             }
         }

@@ -68,6 +68,20 @@ public class FeeAgentTests
         Assert.Contains("winclose();", b.Html);
         Assert.Equal("14|BG02|COM|OPT|0|0|3|2|0.04|1|1|0|0|0|0|4|0|f", Browser.Scalar(FeeRow, "2001-02-04"));
         Assert.Equal(1, Count("select count(*) from config_settlementfee where settlementfee_id = $1 and settlementfee_modifyuser > 0 and settlementfee_modifydate is not null", id));
+        b.Get("src/DGCX.aspx?id=" + id).Post("Button1", ("TxtFeeRate", "1e2"));
+        Assert.Contains("<script>alert('", b.Html);
+        Assert.DoesNotContain("winclose();</script>", b.Html);
+        Assert.Contains("|0.04|", (string)Browser.Scalar(FeeRow, "2001-02-04"));
+    }
+
+    [Fact]
+    public void AFeeThatCannotBeSavedShowsWhy()
+    {
+        NewFeeDate("2001-02-05");
+        var b = AddFee("05-02-2001", ("TxtFeeRate", "1e2"));
+        Assert.Contains("<script>alert('", b.Html);
+        Assert.DoesNotContain("winclose();</script>", b.Html);
+        Assert.Equal(0, Count("select count(*) from config_settlementfee where settlementfee_datefrom = $1::timestamp", "2001-02-05"));
     }
 
     [Fact]
@@ -111,5 +125,8 @@ public class FeeAgentTests
             Assert.Contains(v, b.Html);
         b.Post("btnSave", ("txtFirstName", "Edited Agent"), ("CmbSalutation", "1"), ("cmbContactStatus", "1"), ("DateOfIncoorporation", "10-11-2013"), ("cmbLegalStatus", "2"));
         Assert.Equal("Edited Agent|FATST2|1|1|2|2013-11-10|RA|3", Browser.Scalar("select concat_ws('|', cnt_firstname, cnt_shortname, cnt_salutation, cnt_contactstatus, cnt_legalstatus, cnt_dob::date, cnt_contacttype, cnt_branchid) from tbl_master_contact where cnt_id = $1 and lastmodifyuser > 0", id));
+        b.Get("src/HRrecruitmentagent_general.aspx?id=" + id).Post("btnSave", ("txtFirstName", "Undated Agent"), ("DateOfIncoorporation", ""));
+        Assert.Equal("Undated Agent", Browser.Scalar("select cnt_firstname from tbl_master_contact where cnt_id = $1", id));
+        Assert.Contains("<input type=\"text\" name=\"DateOfIncoorporation\" id=\"DateOfIncoorporation\" />", b.Get("src/HRrecruitmentagent_general.aspx?id=" + id).Html);
     }
 }

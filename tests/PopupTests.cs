@@ -27,6 +27,9 @@ public class PopupTests
         Assert.Equal(1L, Count("select count(*) from config_assetmap where assetmap_code='T7A'"));
         b.Post("btnYes", [.. Asset, ("txtastcode", "T7B"), ("txtbroker", ""), ("txtbroker_hidden", "")]);
         int other = (int)Browser.Scalar("select assetmap_id from config_assetmap where assetmap_code='T7B' and assetmap_broker=''");
+        b.Post("btnYes", [.. Asset, ("txtastcode", "T7C"), ("txtbroker", "Gulf"), ("txtbroker_hidden", "")]);
+        Assert.Contains("alert('Successfully Saved')", b.Html);
+        Assert.Equal(1L, Count("select count(*) from config_assetmap where assetmap_code='T7C' and assetmap_broker=''"));
 
         b.Get("src/Assetmapping.aspx?id=" + id);
         foreach (var v in new[] { "Reliance Industries Ltd [RELIANCE]", "NSE", "Indian Rupee [INR]", "BRK0000001", "R1" })
@@ -38,6 +41,8 @@ public class PopupTests
         b.Get("src/Assetmapping.aspx?id=" + other).Post("btnYes", ("txtastcode", "T7A"));
         Assert.Contains("alert('This Combination Already Exist. !')", b.Html);
         Assert.Equal("T7B", Browser.Scalar("select assetmap_code from config_assetmap where assetmap_id=$1", other));
+        b.Post("btnYes", ("txtastcode", " t7d "));
+        Assert.Equal("T7D", Browser.Scalar("select assetmap_code from config_assetmap where assetmap_id=$1", other));
         Assert.Contains("<script>parent.editwin.close();</script>", b.Post("btnNo").Html);
     }
 
@@ -92,6 +97,15 @@ public class PopupTests
         Assert.Contains("alert('This Combination does not Exist. !')", b.Html);
     }
 
+    [Fact]
+    public void PopupsWithoutASessionSendTheUserToSignIn()
+    {
+        Assert.Equal("/Default.aspx", new Browser().Get("src/Assetmapping.aspx?id=Add").Url.AbsolutePath);
+        Assert.Contains("<script>SignOff();</script>", new Browser().Get("src/dpacc.aspx?id=ADD/9").Html);
+        var b = Open("NSE-CM", "FXRateEntryRootPopup.aspx", "id=Add&dt=02/05/2001").Get("Default.aspx?signout=1").Get("src/FXRateEntryRootPopup.aspx?id=Add&dt=02/05/2001");
+        Assert.Equal("/Default.aspx", b.Url.AbsolutePath);
+    }
+
     [Theory]
     [InlineData("", "2", "INR", "1", "04-02-2001", "1", "Please Select From Currency.")]
     [InlineData("USD", "2", "", "1", "04-02-2001", "1", "Please Select To Currency.")]
@@ -133,14 +147,27 @@ public class PopupTests
         b.Post("Button1", [.. acc, ("txtaccid", "T7ACC2"), ("ddlcmpgroup", "All"), ("hdn_IsValidate", "T")]);
         int other = (int)Browser.Scalar("select specialdpaccount_id from master_specialdpaccount where specialdpaccount_accountid='T7ACC2' and specialdpaccount_segmentid=16 and specialdpaccount_groupcode='0'");
 
+        Browser.Scalar("update master_specialdpaccount set specialdpaccount_createuser=2 where specialdpaccount_id=$1", id);
         b.Get("src/dpacc.aspx?id=" + id);
         Assert.Contains("value=\"T7ACC1\"", b.Html);
         Assert.Contains("selected=\"selected\" value=\"DP01\"", b.Html);
         b.Post("Button1", ("txtaccname", "Pool 2"), ("ddlcmpgroup", "All"), ("hdn_IsValidate", "T"));
         Assert.Contains("<script>parent.editwin.close();</script>", b.Html);
-        Assert.Equal(1L, Count("select count(*) from master_specialdpaccount where specialdpaccount_id=$1 and specialdpaccount_accountname='Pool 2' and specialdpaccount_groupcode='0' and specialdpaccount_modifyuser=1", id));
+        Assert.Equal(1L, Count("select count(*) from master_specialdpaccount where specialdpaccount_id=$1 and specialdpaccount_accountname='Pool 2' and specialdpaccount_groupcode='0' and specialdpaccount_modifyuser=1 and specialdpaccount_createuser=2", id));
         b.Get("src/dpacc.aspx?id=" + other).Post("Button1", ("txtaccid", "T7ACC1"), ("hdn_IsValidate", "T"));
         Assert.Contains("alert('DPID,ACCID,CMBPID Combination Already Exists')", b.Html);
         Assert.Equal("T7ACC2", Browser.Scalar("select specialdpaccount_accountid from master_specialdpaccount where specialdpaccount_id=$1", other));
+
+        Browser.Scalar("alter function dpaccountinsert rename to dpaccountinsert_off");
+        try
+        {
+            b.Get("Default.aspx?go=dpacc.aspx&q=" + Uri.EscapeDataString("id=ADD/9")).Post("Button1", [.. acc, ("txtaccid", "T7ACC3"), ("hdn_IsValidate", "T")]);
+        }
+        finally
+        {
+            Browser.Scalar("alter function dpaccountinsert_off rename to dpaccountinsert");
+        }
+        Assert.Contains("<script>alert('", b.Html);
+        Assert.DoesNotContain("parent.editwin.close()", b.Html);
     }
 }

@@ -50,6 +50,7 @@ select exchangetrades_id, exchangetrades_customerid, case when exchangetrades_tr
         Assert.Matches("fngridbind\\(' Trade Change From Test From To Test To For \\d\\d-\\w{3}-\\d{4}'\\)", b.Html);
         Assert.Equal("XT3,XT1,XT2", Trades(b));
         Assert.Contains("<span id=\"grdtradechange_ctl02_lblqty\">20</span>", b.Html);
+        Assert.Contains("fngridbind(' Trade Change From D\\u0027Souza To", b.Post("btnShow", [.. Clients, ("txtClientFrom", "D'Souza")]).Html);
     }
 
     [Theory]
@@ -59,7 +60,7 @@ select exchangetrades_id, exchangetrades_customerid, case when exchangetrades_tr
     [InlineData("ctcl=rdbCTCLSelected;HiddenField_CTCLIdCriteria='XC1'", "XT1,XT2")]
     [InlineData("acc=rdSeclectedAccode;HiddenField_CliCustomerucc='TX01'", "XT1,XT2")]
     [InlineData("txtfromtime=10:00:00;txttotime=23:59:59", "XT3,XT2")]
-    [InlineData("txtmktpriceto=2000;txtmktpricefrom=2510", "XT1")]
+    [InlineData("txtmktpricefrom=2000;txtmktpriceto=2510", "XT1")]
     [InlineData("tt=rdbtradetypesell", "XT2")]
     [InlineData("tt=rdbtradetypebuy;act=rdbProACType", "XT3")]
     [InlineData("act=rdbCliACType;so=rdSororder2", "XT1,XT2")]

@@ -12,3 +12,9 @@ DO $$ BEGIN
   CREATE OPERATOR = (LEFTARG = integer, RIGHTARG = text, FUNCTION = tsql_int_eq_text);
 EXCEPTION WHEN duplicate_function THEN NULL;
 END $$;
+-- SQL Server stores '' given for a datetime as 1900-01-01.
+CREATE OR REPLACE FUNCTION tsql_text_timestamp(text) RETURNS timestamp LANGUAGE sql STABLE STRICT AS $$SELECT timestamp_in(coalesce(nullif(trim($1), ''), '1900-01-01')::cstring, 0, -1)$$;
+DO $$ BEGIN
+  CREATE CAST (text AS timestamp) WITH FUNCTION tsql_text_timestamp(text) AS ASSIGNMENT;
+EXCEPTION WHEN duplicate_object THEN NULL;
+END $$;
