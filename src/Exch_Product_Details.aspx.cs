@@ -80,7 +80,7 @@ public class management_Exch_Product_Details : System.Web.UI.Page, System.Web.Se
         }
         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "heightL", "<script>height();</script>");
         td_CustTxt.Visible = false;
-        if (!IsPostBack)
+        if (!IsPostBack && Session["ImportDetails"] != null)
         {
             Show();
             BindGrid();
@@ -131,6 +131,11 @@ public class management_Exch_Product_Details : System.Web.UI.Page, System.Web.Se
                 }
             }
         }
+        if (strUcc == "")
+        {
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Please Check Atleast One!');</script>");
+            return;
+        }
         oDBEngine.DeleteValue("Trans_ComExchangeTrades", "ComExchangeTrades_TradeDate='" + Convert.ToDateTime(hdnDate.Value).ToString("yyyy-MM-dd") + "' AND ComExchangeTrades_CompanyID='" + Session["LastCompany"].ToString().Trim() + "' AND ComExchangeTrades_Segment='" + Session["usersegid"].ToString().Trim() + "'AND ComExchangeTrades_CustomerUCC IN(" + strUcc.ToString() +")");
         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Successfully Deleted!');</script>");
         foreach (ListItem li in chkUcc.Items)
@@ -158,12 +163,18 @@ public class management_Exch_Product_Details : System.Web.UI.Page, System.Web.Se
                 }
             }
         }
+        if (strtermid == "")
+        {
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Please Check Atleast One!');</script>");
+            return;
+        }
         oDBEngine.DeleteValue("Trans_ComExchangeTrades", "ComExchangeTrades_TradeDate='" + Convert.ToDateTime(hdnDate.Value).ToString("yyyy-MM-dd") + "' AND ComExchangeTrades_CompanyID='" + Session["LastCompany"].ToString().Trim() + "' AND ComExchangeTrades_Segment='" + Session["usersegid"].ToString().Trim() + "'AND ComExchangeTrades_TerminalID IN(" + strtermid.ToString() + ")");
         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Successfully Deleted!');</script>");
         foreach (ListItem li in chkTerminalID.Items)
         {
             li.Selected = false;
         }
+        BindGrid();
     }
     protected void btnChangeClient_Click(object sender, EventArgs e)
     {
@@ -190,6 +201,11 @@ public class management_Exch_Product_Details : System.Web.UI.Page, System.Web.Se
                 }
 
 
+            }
+            if (strUcc == "")
+            {
+                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Please Check Atleast One!');</script>");
+                return;
             }
             oDBEngine.SetFieldValue("Trans_ComExchangeTrades", "ComExchangeTrades_CustomerID='" + EscapeSql(txtClient_hidden.Text) + "'", "ComExchangeTrades_TradeDate='" + Convert.ToDateTime(hdnDate.Value).ToString("yyyy-MM-dd") + "' AND ComExchangeTrades_CompanyID='" + Session["LastCompany"].ToString().Trim() + "' AND ComExchangeTrades_Segment='" + Session["usersegid"].ToString().Trim() + "' and ComExchangeTrades_CustomerUcc IN(" + strUcc.ToString() + ")");
 

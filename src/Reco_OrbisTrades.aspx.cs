@@ -33,6 +33,8 @@ public partial class management_Reco_OrbisTrades : System.Web.UI.Page
 
     protected void BtnGenerate_Click(object sender, EventArgs e)
     {
+        string savingpath = string.Empty;
+        string SaveCSVDatabase = string.Empty;
         try
         {
             DataTable DtInsert = new DataTable();
@@ -47,11 +49,11 @@ public partial class management_Reco_OrbisTrades : System.Web.UI.Page
 
             string FileName1 = Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             hdnFileName.Value = FileName1.ToString();
-            string savingpath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName1);
+            savingpath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N") + ".csv");
             OFDSelectFile.PostedFile.SaveAs(savingpath);
 
             FileInfo info = new FileInfo(savingpath);
-            string SaveCSVDatabase = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName1);
+            SaveCSVDatabase = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], Path.GetFileName(savingpath));
             File.Copy(savingpath, SaveCSVDatabase, true);
             File.AppendAllText(SaveCSVDatabase, "");
             string userbranch = "'" + Session["userlastsegment"].ToString() + "'";
@@ -95,14 +97,6 @@ public partial class management_Reco_OrbisTrades : System.Web.UI.Page
                     DtInsert = Dt1.Copy();
                     DtInsert.AcceptChanges();
 
-                    if (File.Exists(savingpath))
-                    {
-                        File.Delete(savingpath);
-                    }
-                    if (File.Exists(SaveCSVDatabase))
-                    {
-                        File.Delete(SaveCSVDatabase);
-                    }
                     GenericExcelExport oGenericExcelExport = new GenericExcelExport();
 
                     if (DtInsert.Rows.Count > 0)
@@ -124,6 +118,17 @@ public partial class management_Reco_OrbisTrades : System.Web.UI.Page
         {
             importstatus.Text = ex.Message.ToString() + "<br>";
             importstatus.Text += "Error Generating. Please try again";
+        }
+        finally
+        {
+            if (File.Exists(savingpath))
+            {
+                File.Delete(savingpath);
+            }
+            if (File.Exists(SaveCSVDatabase))
+            {
+                File.Delete(SaveCSVDatabase);
+            }
         }
 
 

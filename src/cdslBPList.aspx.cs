@@ -46,6 +46,8 @@ public partial class management_Import_cdslBPList : System.Web.UI.Page
     public string[] InputValue = new string[5];
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string strCombineFile = string.Empty;
+        string strCombileSQLCSVFile = string.Empty;
         try
         {
 
@@ -57,7 +59,7 @@ public partial class management_Import_cdslBPList : System.Web.UI.Page
             strPathWithFileName = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
 
             // combine default physical path with filename
-            string strCombineFile = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"], Guid.NewGuid().ToString("N") + ".csv");
+            strCombineFile = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"], Guid.NewGuid().ToString("N") + ".csv");
 
             // save the file
             OFDSelectFile.SaveAs((MapPath(strCombineFile)));
@@ -65,7 +67,7 @@ public partial class management_Import_cdslBPList : System.Web.UI.Page
             // get reference to saved file
             FileInfo srScriptFile = new FileInfo(MapPath(strCombineFile));
 
-            string strCombileSQLCSVFile = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], strFileName);
+            strCombileSQLCSVFile = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], Path.GetFileName(strCombineFile));
             strCombileSQLCSVFile = Path.ChangeExtension(strCombileSQLCSVFile, ".csv");
 
 
@@ -113,19 +115,21 @@ public partial class management_Import_cdslBPList : System.Web.UI.Page
                 importstatus.Text = "File " + strFileName + " Successfully Updated";
 
             }
-
-            // delete SQL file
-            if (File.Exists(strCombileSQLCSVFile))
-                File.Delete(strCombileSQLCSVFile);
-
-            //delete tempo file
-            if (File.Exists(MapPath(strCombineFile)))
-                File.Delete(MapPath(strCombineFile));
         }
         catch (Exception ex)
         {
             importstatus.Text = ex.Message.ToString() + "<br>";
             importstatus.Text += "Error importing. Please try again";
+        }
+        finally
+        {
+            // delete SQL file
+            if (File.Exists(strCombileSQLCSVFile))
+                File.Delete(strCombileSQLCSVFile);
+
+            //delete tempo file
+            if (strCombineFile != "" && File.Exists(MapPath(strCombineFile)))
+                File.Delete(MapPath(strCombineFile));
         }
     }
     public void ClearArray()

@@ -19,9 +19,9 @@ public partial class management_customfiles : System.Web.UI.Page
 
     DBEngine oDBEngine = new DBEngine(System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"]);
     Converter oconverter = new Converter();
-    static DataSet ds = new DataSet();
-    static string savefilepath;
-    static string path;
+    DataSet ds = new DataSet();
+    string savefilepath;
+    string path;
 
     #region "Page Events"
     protected void Page_PreInit(object sender, EventArgs e)
@@ -61,6 +61,8 @@ public partial class management_customfiles : System.Web.UI.Page
 
     protected void btnshow_Click(object sender, EventArgs e)
     {
+        if (Session["userid"] == null)
+            return;
         procedure();
         filegenerate();
     }
@@ -87,8 +89,14 @@ public partial class management_customfiles : System.Web.UI.Page
         sqlDa.SelectCommand = sqlCmd;
         sqlCmd.CommandTimeout = 0;
         ds.Reset();
-        sqlDa.Fill(ds); //dataset
-        conn.Close();
+        try
+        {
+            sqlDa.Fill(ds); //dataset
+        }
+        finally
+        {
+            conn.Close();
+        }
     }
     #endregion
 
@@ -131,6 +139,10 @@ public partial class management_customfiles : System.Web.UI.Page
                                     writer.Write(reader[j] + ",");
                                 }
                             }
+                            else if (j != columnCount - 1)
+                            {
+                                writer.Write(",");
+                            }
                         }
                         writer.Write(writer.NewLine);
                     }
@@ -149,8 +161,14 @@ public partial class management_customfiles : System.Web.UI.Page
             sqlCmd.Parameters.AddWithValue("@batch_number", "");
             sqlCmd.Parameters.AddWithValue("@file_path", savefilepath);
             sqlCmd.CommandTimeout = 0;
-            sqlCmd.ExecuteNonQuery();
-            conn.Close();
+            try
+            {
+                sqlCmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                conn.Close();
+            }
             fn();           
         }
         else

@@ -44,7 +44,7 @@ public partial class management_frmImportNsdlISIN : System.Web.UI.Page
             FileName = Path.GetFileName(FileUpload1.PostedFile.FileName);
             UploadPath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N") + Path.GetExtension(FileName));
             FileUpload1.PostedFile.SaveAs(UploadPath);
-            path = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+            path = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], Path.GetFileName(UploadPath));
 
             File.Copy(UploadPath, path, true);
 

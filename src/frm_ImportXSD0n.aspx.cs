@@ -23,9 +23,9 @@ public partial class management_frm_ImportXSD0n : System.Web.UI.Page
     private string FilePath = "";
 
     private System.IO.FileInfo FIICXCSV;
-    static string path;
-    static string path1;
-    static string FileName;
+    string path;
+    string path1;
+    string FileName;
     static string s;
     static string time;
 
@@ -126,8 +126,13 @@ public partial class management_frm_ImportXSD0n : System.Web.UI.Page
                 Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Selected File Cannot Be Blank!');</script>");
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
+            if (File.Exists(FilePath))
+                File.Delete(FilePath);
+            if (File.Exists(path))
+                File.Delete(path);
         }
     }
 

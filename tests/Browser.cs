@@ -31,6 +31,13 @@ public class Browser
         return Send(new HttpRequestMessage(HttpMethod.Get, url));
     }
 
+    // Ends the session on the server, as its time-out does, and keeps the page open.
+    public Browser EndSession()
+    {
+        client.Send(new HttpRequestMessage(HttpMethod.Get, "Default.aspx?signout=1"));
+        return this;
+    }
+
     Dictionary<string, string> Fields()
     {
         var fields = new Dictionary<string, string>();

@@ -72,6 +72,17 @@ public class ExportFilesTests : IDisposable
     }
 
     [Fact]
+    public void NothingTickedOrNoImportChangesNothing()
+    {
+        var b = Details();
+        Assert.Contains("alert('Please Check Atleast One!')", b.Post("btnUccRemove").Html);
+        Assert.Contains("alert('Please Check Atleast One!')", b.Post("btnTerminalIDRemove").Html);
+        Assert.Contains("alert('Please Check Atleast One!')", b.Post("btnChangeClient").Post("btnCust", ("txtClient", "Priya Mehta"), ("txtClient_hidden", "CLI0000002")).Html);
+        Assert.Equal(4, Count("comexchangetrades_customerid is distinct from 'CLI0000002'"));
+        Assert.Contains("btnUccRemove", Browser.SignedIn("DGCX-COMM").Get("src/Exch_Product_Details.aspx").Html);
+    }
+
+    [Fact]
     public void GridOfUccsAndClientsIsPaged()
     {
         for (int i = 1; i <= 23; i++)
@@ -109,5 +120,7 @@ public class ExportFilesTests : IDisposable
         Assert.Contains("norecord();", b.Html);
         Assert.Contains("norecord();", Generate("01-06-2091", "30-06-2091", "CLI0000003").Html);
         Assert.Equal(0L, Browser.Scalar("select count(*) from trans_exportfiles where exportfiles_filename like 'TRADE_%2091_%'"));
+        b = Browser.SignedIn("DGCX-COMM").Get("Default.aspx?go=customfiles.aspx&q=").EndSession().Post("btnshow", ("dtfrom", "01-06-2091"), ("dtto", "30-06-2091"), ("txtClient_hidden", "CLI0000001"));
+        Assert.Contains("<script>SignOff();</script>", b.Html);
     }
 }

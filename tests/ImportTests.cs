@@ -108,7 +108,8 @@ public class ImportTests
     {
         Assert.Contains("alert('Selected File Cannot Be Blank!')", Sd0nImport("").Html);
         Browser.Scalar("delete from trans_nsecdmarketstats where marketstats_date='2001-01-03'");
-        Assert.DoesNotContain("alert(", Sd0nImport(Sd0n.Replace("02-Jan", "03-Jan").Replace("46.6,", "x,")).Html);
+        Assert.Contains("<script language='javascript'>alert('invalid input syntax", Sd0nImport(Sd0n.Replace("02-Jan", "03-Jan").Replace("46.6,", "x,")).Html);
         Assert.Equal(0L, Browser.Scalar("select count(*) from trans_nsecdmarketstats where marketstats_date='2001-01-03'"));
+        Assert.False(File.Exists("/tmp/backoffice-import/impt_sd0n.csv") || File.Exists("../../../../Upload/impt_sd0n.csv"));
     }
 }

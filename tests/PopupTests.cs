@@ -102,8 +102,9 @@ public class PopupTests
     {
         Assert.Equal("/Default.aspx", new Browser().Get("src/Assetmapping.aspx?id=Add").Url.AbsolutePath);
         Assert.Contains("<script>SignOff();</script>", new Browser().Get("src/dpacc.aspx?id=ADD/9").Html);
-        var b = Open("NSE-CM", "FXRateEntryRootPopup.aspx", "id=Add&dt=02/05/2001").Get("Default.aspx?signout=1").Get("src/FXRateEntryRootPopup.aspx?id=Add&dt=02/05/2001");
+        var b = Open("NSE-CM", "FXRateEntryRootPopup.aspx", "id=Add&dt=02/05/2001").EndSession().Post("btnSave", Fx);
         Assert.Equal("/Default.aspx", b.Url.AbsolutePath);
+        Assert.Equal(0L, Count("select count(*) from trans_fxrate where fxrate_date='2001-02-05'"));
     }
 
     [Theory]
