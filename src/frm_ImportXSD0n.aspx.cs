@@ -110,15 +110,6 @@ public partial class management_frm_ImportXSD0n : System.Web.UI.Page
 
             dt1 = SQLProcedures.SelectProcedureArr("[Import_NSECD_SD0n]", InputName, InputType, InputValue);
 
-            if (File.Exists(FilePath))
-            {
-                File.Delete(FilePath);
-            }
-            if (File.Exists(path))
-            {
-                File.Delete(path);
-            }            
-
                 Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('File Imported Successfully!');</script>");
             }
             else
@@ -129,10 +120,17 @@ public partial class management_frm_ImportXSD0n : System.Web.UI.Page
         catch (Exception ex)
         {
             Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
+        }
+        finally
+        {
             if (File.Exists(FilePath))
+            {
                 File.Delete(FilePath);
+            }
             if (File.Exists(path))
+            {
                 File.Delete(path);
+            }
         }
     }
 
