@@ -26,8 +26,8 @@ public partial class management_SettlementTax_DGCX : System.Web.UI.Page,System.W
             ddlRateType.SelectedIndex = 0;
             dtFrom.EditFormatString = objConverter.GetDateFormat("Date");
             dtTo.EditFormatString = objConverter.GetDateFormat("Date");
-            dtFrom.Value = Convert.ToDateTime(DateTime.Today);
-            dtTo.Value = Convert.ToDateTime(DateTime.Today);
+            dtFrom.Value = DateTime.Today;
+            dtTo.Value = DateTime.Today;
             ShowForm();
             txtGroup.Attributes.Add("onkeyup", "CallAjax(this,'GroupHrchyCH',event)");
             e1 = Session["userlastsegment"].ToString();

@@ -303,19 +303,18 @@ public partial class management_FXRateEntryRootPopup : System.Web.UI.Page
     private void filldata()
     {
 
-        DBEngine oDbEngine = oDBEngine;
         System.Data.DataTable DTTemp = new System.Data.DataTable();
 
         String[,] strGetData_Master_Currency;
 
-        DTTemp = oDbEngine.GetDataTable("select * from Trans_FxRate where FXRate_Exchange='6' and FXRate_Date='" + Convert.ToDateTime(dt) + "' and FXRate_FromCurrency='"
+        DTTemp = oDBEngine.GetDataTable("select * from Trans_FxRate where FXRate_Exchange='6' and FXRate_Date='" + Convert.ToDateTime(dt) + "' and FXRate_FromCurrency='"
                                          + fcur.Replace("'", "''") + "' and FXRate_ToCurrency='" + tcur.Replace("'", "''") + "' and FXRate_Rate='" + rt.Replace("'", "''") + "' ");
 
-        strGetData_Master_Currency = oDbEngine.GetFieldValue("Master_Currency", "isnull(rtrim(Currency_Name),'')+' ['+isnull(rtrim(Currency_AlphaCode),'')+']',Currency_id", "Currency_id='" + DTTemp.Rows[0]["FXRate_FromCurrency"].ToString() + "'", 2);
+        strGetData_Master_Currency = oDBEngine.GetFieldValue("Master_Currency", "isnull(rtrim(Currency_Name),'')+' ['+isnull(rtrim(Currency_AlphaCode),'')+']',Currency_id", "Currency_id='" + DTTemp.Rows[0]["FXRate_FromCurrency"].ToString() + "'", 2);
         txtFromCurrency.Text = strGetData_Master_Currency[0, 0].ToString().Trim();
         txtFromCurrency_hidden.Text = strGetData_Master_Currency[0, 1].ToString().Trim();
 
-        strGetData_Master_Currency = oDbEngine.GetFieldValue("Master_Currency", "isnull(rtrim(Currency_Name),'')+' ['+isnull(rtrim(Currency_AlphaCode),'')+']',Currency_id", "Currency_id='" + DTTemp.Rows[0]["FXRate_ToCurrency"].ToString() + "'", 2);
+        strGetData_Master_Currency = oDBEngine.GetFieldValue("Master_Currency", "isnull(rtrim(Currency_Name),'')+' ['+isnull(rtrim(Currency_AlphaCode),'')+']',Currency_id", "Currency_id='" + DTTemp.Rows[0]["FXRate_ToCurrency"].ToString() + "'", 2);
         txtToCurrency.Text = strGetData_Master_Currency[0, 0].ToString().Trim();
         txtToCurrency_hidden.Text = strGetData_Master_Currency[0, 1].ToString().Trim();
 

@@ -123,14 +123,11 @@ public class management_HRrecruitmentagent_general : System.Web.UI.Page, System.
                 CmbSalutation.SelectedValue = "24";
                 this.txtFirstName.Text = "";
                 this.txtCode.Text = "";
-                int index = cmbBranch.SelectedIndex;
-                index.Equals(0);
+                cmbBranch.SelectedIndex.Equals(0);
                 this.DateOfIncoorporation.Value = "";
                 cmbLegalStatus.SelectedValue = "3";
-                int index1 = cmbSource.SelectedIndex;
-                index1.Equals(0);
-                int index2 = cmbContactStatus.SelectedIndex;
-                index2.Equals(0);
+                cmbSource.SelectedIndex.Equals(0);
+                cmbContactStatus.SelectedIndex.Equals(0);
 
                 DisabledTabPage();
 
@@ -196,8 +193,7 @@ public class management_HRrecruitmentagent_general : System.Web.UI.Page, System.
             }
             else
             {
-                int index = CmbSalutation.SelectedIndex;
-                index.Equals(0);
+                CmbSalutation.SelectedIndex.Equals(0);
             }
             this.txtFirstName.Text = ContactData[0, 2];
             this.txtCode.Text = ContactData[0, 5];
@@ -208,8 +204,7 @@ public class management_HRrecruitmentagent_general : System.Web.UI.Page, System.
             }
             else
             {
-                int index1 = cmbBranch.SelectedIndex;
-                index1.Equals(0);
+                cmbBranch.SelectedIndex.Equals(0);
             }
             if (ContactData[0, 9] != null)
             {
@@ -222,8 +217,7 @@ public class management_HRrecruitmentagent_general : System.Web.UI.Page, System.
             }
             else
             {
-                int index1 = cmbLegalStatus.SelectedIndex;
-                index1.Equals(0);
+                cmbLegalStatus.SelectedIndex.Equals(0);
             }
             if (ContactData[0, 18] != "")
             {
@@ -231,8 +225,7 @@ public class management_HRrecruitmentagent_general : System.Web.UI.Page, System.
             }
             else
             {
-                int index1 = cmbSource.SelectedIndex;
-                index1.Equals(0);
+                cmbSource.SelectedIndex.Equals(0);
             }
             txtReferedBy.Text = ContactData[0, 19];
             if (ContactData[0, 21] != "")
@@ -241,8 +234,7 @@ public class management_HRrecruitmentagent_general : System.Web.UI.Page, System.
             }
             else
             {
-                int index2 = cmbContactStatus.SelectedIndex;
-                index2.Equals(0);
+                cmbContactStatus.SelectedIndex.Equals(0);
             }
         }
         catch

@@ -197,8 +197,7 @@ public class management_changeclienttradesNSE : System.Web.UI.Page, System.Web.S
     }
     void ICallbackEventHandler.RaiseCallbackEvent(string eventArgument)
     {
-        string kk = eventArgument.ToString();
-        string[] value = kk.Split('~');
+        string[] value = eventArgument.Split('~');
         string strScripList = "";
         string strScripFoIDentifierList = "";        
         if (value[0] == "cmdboChange") return;
