@@ -30,7 +30,7 @@ public partial class management_SettlementTax_DGCX : System.Web.UI.Page,System.W
             dtTo.Value = DateTime.Today;
             ShowForm();
             txtGroup.Attributes.Add("onkeyup", "CallAjax(this,'GroupHrchyCH',event)");
-            e1 = Session["userlastsegment"].ToString();
+            lastSegment = Session["userlastsegment"].ToString();
             if (Session["userlastsegment"].ToString() == "3")
             {
                 txtGroup.Enabled = false;
@@ -51,8 +51,8 @@ public partial class management_SettlementTax_DGCX : System.Web.UI.Page,System.W
     #region ShowForm
 
     private int ID;
-    private string data,ar2,ar1,e1;
-    private string[,] r1;
+    private string data,ar2,ar1,lastSegment;
+    private string[,] groupName;
     void ShowForm()
     {
         string[,] fillvalus1, sgmtname1;
@@ -97,8 +97,8 @@ public partial class management_SettlementTax_DGCX : System.Web.UI.Page,System.W
             }
             else
             {
-                r1 = GetLookupValues("select (isnull(ChargeGroup_Name,''))+'[' + ChargeGroup_Code+']'as fillvalus1 from Master_ChargeGroup where ChargeGroup_Type='2'and ChargeGroup_Code=@Value", fillvalus1[0, 2], 1);
-                txtGroup.Text = r1[0, 0];
+                groupName = GetLookupValues("select (isnull(ChargeGroup_Name,''))+'[' + ChargeGroup_Code+']'as fillvalus1 from Master_ChargeGroup where ChargeGroup_Type='2'and ChargeGroup_Code=@Value", fillvalus1[0, 2], 1);
+                txtGroup.Text = groupName[0, 0];
                 txtGroup_hidden.Text = fillvalus1[0, 2];
             }
             ddlAssetType.SelectedValue = fillvalus1[0, 3];

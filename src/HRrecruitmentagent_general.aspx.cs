@@ -337,13 +337,13 @@ public class management_HRrecruitmentagent_general : System.Web.UI.Page, System.
                 SqlCmd.Parameters.AddWithValue("@PassWord", "");
 
                 SqlCmd.ExecuteNonQuery();
-                string strRecordsAffected1 = sqlprm_Contact_Id.Value.ToString();
+                string strContactInternalId = sqlprm_Contact_Id.Value.ToString();
                 conn.Close();
 
 
                 string[,] strContactId;
 
-                strContactId = objengine.GetFieldValue(" tbl_master_contact", " cnt_id", " cnt_internalId='" + strRecordsAffected1 + "'", 1);
+                strContactId = objengine.GetFieldValue(" tbl_master_contact", " cnt_id", " cnt_internalId='" + strContactInternalId + "'", 1);
                 if (strContactId[0, 0].ToString() != "n")
                     Response.Redirect("HRrecruitmentagent_general.aspx?id=" + strContactId[0, 0].ToString(), false);
             }

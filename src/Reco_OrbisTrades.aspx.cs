@@ -39,8 +39,8 @@ public partial class management_Reco_OrbisTrades : System.Web.UI.Page
         {
             DataTable DtInsert = new DataTable();
             System.Data.DataTable Dt1 = new DataTable();
-            System.Data.DataTable Dt3 = new DataTable();
-            System.Data.DataTable Dt4 = new DataTable();
+            System.Data.DataTable dtCompany = new DataTable();
+            System.Data.DataTable dtUser = new DataTable();
             string xlFilePath = string.Empty;
             string Header1 = null;
 
@@ -63,9 +63,9 @@ public partial class management_Reco_OrbisTrades : System.Web.UI.Page
 
             if (Session["userid"] != null)
             {
-                Dt3 = oDBEngine.GetDataTable("tbl_master_company", "cmp_Name", " cmp_internalId='" + Session["LastCompany"].ToString().Replace("'", "''") + "'");
-                Dt4 = oDBEngine.GetDataTable("tbl_master_user", "user_name", " user_id='" + Session["userid"].ToString().Replace("'", "''") + "'");
-                Header1 = "Download By: " + Dt4.Rows[0][0].ToString();
+                dtCompany = oDBEngine.GetDataTable("tbl_master_company", "cmp_Name", " cmp_internalId='" + Session["LastCompany"].ToString().Replace("'", "''") + "'");
+                dtUser = oDBEngine.GetDataTable("tbl_master_user", "user_name", " user_id='" + Session["userid"].ToString().Replace("'", "''") + "'");
+                Header1 = "Download By: " + dtUser.Rows[0][0].ToString();
 
                 string CurrentDate1 = oDBEngine.GetDate(113).ToString();
                 string CurDate = CurrentDate1.Replace(":", "");
@@ -78,7 +78,7 @@ public partial class management_Reco_OrbisTrades : System.Web.UI.Page
                 Header[0] = "Download On: " + CurrentDate1;
                 Header[1] = Header1;
                 Header[2] = "File Selected : " + FileName1;
-                Header[3] = Dt3.Rows[0][0].ToString();
+                Header[3] = dtCompany.Rows[0][0].ToString();
 
                 DataSet ds = new DataSet();
                 using (System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"]))

@@ -52,7 +52,7 @@ public partial class management_Import_cdslBPList : System.Web.UI.Page
         {
 
             string strPathWithFileName;
-            string strScriptName;
+            string strFileText;
             string strFileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
 
             // get location of uploaded file
@@ -73,8 +73,8 @@ public partial class management_Import_cdslBPList : System.Web.UI.Page
 
             using (StreamReader srFile = new StreamReader(srScriptFile.ToString()))
             {
-                strScriptName = (srFile.ReadToEnd());
-                strScriptName = strScriptName.Replace('~', '|');
+                strFileText = (srFile.ReadToEnd());
+                strFileText = strFileText.Replace('~', '|');
             }
 
             // write to file
@@ -82,7 +82,7 @@ public partial class management_Import_cdslBPList : System.Web.UI.Page
             StreamWriter csvSQLOutput = new StreamWriter(strCombileSQLCSVFile);
 
             // attach the sqlscript stream to the file
-            csvSQLOutput.Write(strScriptName);
+            csvSQLOutput.Write(strFileText);
 
             // cleanup
             csvSQLOutput.Close();

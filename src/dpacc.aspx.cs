@@ -14,7 +14,7 @@ public partial class management_dpacc : System.Web.UI.Page
 {
     DBEngine oDBEngine = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
     int ID;
-    string dpid, dpname, accid, cmbpid, accname, cmcode, tmcode, ar2, ar1, a1, group;
+    string dpid, dpname, accid, cmbpid, accname, cmcode, tmcode, ar2, ar1, depository, group;
     GenericMethod oGenericMethod;
     string CombinedQuery = string.Empty;
     string createdate, createuser, lastmodifyuser, modifydate;
@@ -38,8 +38,8 @@ public partial class management_dpacc : System.Web.UI.Page
         }
         if (!IsPostBack)
         {
-            string[,] STDCode = oDBEngine.GetFieldValue(" Master_ChargeGroup "," ChargeGroup_Code,ChargeGroup_Name ","ChargeGroup_Type=3", 2);
-            oDBEngine.AddDataToDropDownList(STDCode, ddlcmpgroup, "All");
+            string[,] chargeGroups = oDBEngine.GetFieldValue(" Master_ChargeGroup "," ChargeGroup_Code,ChargeGroup_Name ","ChargeGroup_Type=3", 2);
+            oDBEngine.AddDataToDropDownList(chargeGroups, ddlcmpgroup, "All");
             this.ddlcmpgroup.SelectedIndex = 0;
 
             _DP=(oDBEngine.GetFieldValue("Tbl_Master_CompanyExchange","exch_membershipType","exch_TMCODE='"+Session["UserSegID"].ToString()+"'",1))[0,0];
@@ -162,10 +162,10 @@ public partial class management_dpacc : System.Web.UI.Page
                                      "',SpecialDPAccount_CMCode='" + cmcode + "', SpecialDPAccount_TMCode='" + tmcode +
                                      "',SpecialDPAccount_ModifyUser='" + lastmodifyuser + "',SpecialDPAccount_ModifyDateTime='" + modifydate + "'";
 
-                string[,] COmpany = oDBEngine.GetFieldValue("Master_SpecialDPAccount", "SpecialDPAccount_DPID,SpecialDPAccount_AccountID,SpecialDPAccount_CMBPID", " SpecialDPAccount_ID !=" + int.Parse(System.Web.HttpContext.Current.Session["KeyVal"].ToString()), 3);
-                for (int i = 0; i < COmpany.Length / 3; i++)
+                string[,] otherAccounts = oDBEngine.GetFieldValue("Master_SpecialDPAccount", "SpecialDPAccount_DPID,SpecialDPAccount_AccountID,SpecialDPAccount_CMBPID", " SpecialDPAccount_ID !=" + int.Parse(System.Web.HttpContext.Current.Session["KeyVal"].ToString()), 3);
+                for (int i = 0; i < otherAccounts.Length / 3; i++)
                 {
-                    if (txtid.Text.Trim() == COmpany[i, 0].ToString().Trim() && txtaccid.Text.Trim() == COmpany[i, 1].ToString().Trim() && txtcmbpid.Text.Trim() == COmpany[i, 2].ToString().Trim())
+                    if (txtid.Text.Trim() == otherAccounts[i, 0].ToString().Trim() && txtaccid.Text.Trim() == otherAccounts[i, 1].ToString().Trim() && txtcmbpid.Text.Trim() == otherAccounts[i, 2].ToString().Trim())
                     {
                         ClientScript.RegisterStartupScript(GetType(), "JScript1", "<script>alert('DPID,ACCID,CMBPID Combination Already Exists')</script>");
                         return;
@@ -188,8 +188,8 @@ public partial class management_dpacc : System.Web.UI.Page
                     Conn.Open();
                     SqlCommand myCommand = new SqlCommand("DPAccountInsert", Conn);
                     myCommand.CommandType = CommandType.StoredProcedure;
-                    SqlParameter paramProdID = new SqlParameter("@Result", SqlDbType.VarChar, 20);
-                    paramProdID.Direction = ParameterDirection.Output;
+                    SqlParameter paramResult = new SqlParameter("@Result", SqlDbType.VarChar, 20);
+                    paramResult.Direction = ParameterDirection.Output;
                     if (Session["Type"] != null)
                     {
                         string[,] SegmentId = oDBEngine.GetFieldValue("tbl_master_companyexchange", "exch_internalId", " exch_membershipType ='" + Session["Type"].ToString() + "'", 1);
@@ -265,9 +265,9 @@ public partial class management_dpacc : System.Web.UI.Page
                     myCommand.Parameters.AddWithValue("@SpecialDPAccount_CreateDateTime", createdate);
                     myCommand.Parameters.AddWithValue("@SpecialDPAccount_ModifyUser", lastmodifyuser);
 
-                    myCommand.Parameters.Add(paramProdID);
+                    myCommand.Parameters.Add(paramResult);
                     myCommand.ExecuteNonQuery();
-                    string strRetResult = paramProdID.Value.ToString();
+                    string strRetResult = paramResult.Value.ToString();
 
 
                     if (strRetResult == "0")
@@ -301,20 +301,20 @@ public partial class management_dpacc : System.Web.UI.Page
             if (ar1 == "9")
             {
 
-                a1 = "NSDL";
-                string[,] DP = oDBEngine.GetFieldValue("tbl_master_companyDp", "dp_companyId,dp_dpid", "dp_depository='" + a1 + "'", 2);
+                depository = "NSDL";
+                string[,] DP = oDBEngine.GetFieldValue("tbl_master_companyDp", "dp_companyId,dp_dpid", "dp_depository='" + depository + "'", 2);
                 string[,] CMP = oDBEngine.GetFieldValue("tbl_master_company", "cmp_Name", "cmp_internalid='" + DP[0,0] + "'", 1);
                 this.lbl52.Text = CMP[0, 0] + '['+ DP[0, 1] + ']';
             }
             else
             {
-                a1 = "CDSL";
-                string[,] DP = oDBEngine.GetFieldValue("tbl_master_companyDp", "dp_companyId,dp_dpid", "dp_depository='" + a1 + "'", 2);
+                depository = "CDSL";
+                string[,] DP = oDBEngine.GetFieldValue("tbl_master_companyDp", "dp_companyId,dp_dpid", "dp_depository='" + depository + "'", 2);
                 string[,] CMP = oDBEngine.GetFieldValue("tbl_master_company", "cmp_Name", "cmp_internalid='" + DP[0, 0] + "'", 1);
                 this.lbl52.Text = CMP[0, 0] + '[' + DP[0, 1] + ']';
             }
 
-            Session["Type"] = a1.ToString();
+            Session["Type"] = depository;
 
             this.txtaccid.Text = "";
             this.txtaccname.Text = "";
@@ -331,47 +331,47 @@ public partial class management_dpacc : System.Web.UI.Page
             ID = int.Parse(Request.QueryString["id"]);
             System.Web.HttpContext.Current.Session["KeyVal"] = ID;
         }
-        string[,] topgrp;
+        string[,] accountData;
 
         if (ID != 0)
         {
 
-            topgrp = oDBEngine.GetFieldValue("Master_SpecialDPAccount", "SpecialDPAccount_DPID,SpecialDPAccount_SegmentId,SpecialDPAccount_DPName,SpecialDPAccount_AccountID,SpecialDPAccount_CMBPID,SpecialDPAccount_AccountName,SpecialDPAccount_CMCode,SpecialDPAccount_TMCode,SpecialDPAccount_Groupcode", " SpecialDPAccount_ID=" + ID, 9);
+            accountData = oDBEngine.GetFieldValue("Master_SpecialDPAccount", "SpecialDPAccount_DPID,SpecialDPAccount_SegmentId,SpecialDPAccount_DPName,SpecialDPAccount_AccountID,SpecialDPAccount_CMBPID,SpecialDPAccount_AccountName,SpecialDPAccount_CMCode,SpecialDPAccount_TMCode,SpecialDPAccount_Groupcode", " SpecialDPAccount_ID=" + ID, 9);
         }
         else
         {
-            topgrp = oDBEngine.GetFieldValue("Master_SpecialDPAccount", "SpecialDPAccount_DPID,SpecialDPAccount_SegmentId,SpecialDPAccount_DPName,SpecialDPAccount_AccountID,SpecialDPAccount_CMBPID,SpecialDPAccount_AccountName,SpecialDPAccount_CMCode,SpecialDPAccount_TMCode,SpecialDPAccount_Groupcode", " SpecialDPAccount_ID=" + ID, 9);
+            accountData = oDBEngine.GetFieldValue("Master_SpecialDPAccount", "SpecialDPAccount_DPID,SpecialDPAccount_SegmentId,SpecialDPAccount_DPName,SpecialDPAccount_AccountID,SpecialDPAccount_CMBPID,SpecialDPAccount_AccountName,SpecialDPAccount_CMCode,SpecialDPAccount_TMCode,SpecialDPAccount_Groupcode", " SpecialDPAccount_ID=" + ID, 9);
         }
 
-        txtid.Text = topgrp[0,0];
-        string grpid = topgrp[0, 1];
+        txtid.Text = accountData[0,0];
+        string grpid = accountData[0, 1];
 
         if (_DP == "NSDL")
         {
-            a1 = "NSDL";
-            string[,] CMPID = oDBEngine.GetFieldValue("tbl_master_companyexchange", "exch_compId, exch_TMCode", "exch_membershipType='" + a1 + "'", 2);
-            string[,] DP = oDBEngine.GetFieldValue("tbl_master_company", "cmp_Name", "cmp_internalid='" + CMPID[0, 0] + "'", 1);
-            this.lbl52.Text = DP[0, 0] + '[' + CMPID[0, 1] + ']';
+            depository = "NSDL";
+            string[,] CMPID = oDBEngine.GetFieldValue("tbl_master_companyexchange", "exch_compId, exch_TMCode", "exch_membershipType='" + depository + "'", 2);
+            string[,] CMP = oDBEngine.GetFieldValue("tbl_master_company", "cmp_Name", "cmp_internalid='" + CMPID[0, 0] + "'", 1);
+            this.lbl52.Text = CMP[0, 0] + '[' + CMPID[0, 1] + ']';
         }
         else if (_DP == "CDSL")
         {
-            a1 = "CDSL";
-            string[,] CMPID = oDBEngine.GetFieldValue("tbl_master_companyexchange", "exch_compId, exch_TMCode", "exch_membershipType='" + a1 + "'", 2);
-            string[,] DP = oDBEngine.GetFieldValue("tbl_master_company", "cmp_Name", "cmp_internalid='" + CMPID[0, 0] + "'", 1);
-            this.lbl52.Text = DP[0, 0] + '[' + CMPID[0, 1] + ']';
+            depository = "CDSL";
+            string[,] CMPID = oDBEngine.GetFieldValue("tbl_master_companyexchange", "exch_compId, exch_TMCode", "exch_membershipType='" + depository + "'", 2);
+            string[,] CMP = oDBEngine.GetFieldValue("tbl_master_company", "cmp_Name", "cmp_internalid='" + CMPID[0, 0] + "'", 1);
+            this.lbl52.Text = CMP[0, 0] + '[' + CMPID[0, 1] + ']';
         }
 
-        txtname.Text = topgrp[0,2];
-        txtaccid.Text = topgrp[0,3];
-        txtcmbpid.Text = topgrp[0,4];
-        txtaccname.Text = topgrp[0,5];
-        txtcmcode.Text = topgrp[0,6];
-        txttmcode.Text = topgrp[0,7];
+        txtname.Text = accountData[0,2];
+        txtaccid.Text = accountData[0,3];
+        txtcmbpid.Text = accountData[0,4];
+        txtaccname.Text = accountData[0,5];
+        txtcmcode.Text = accountData[0,6];
+        txttmcode.Text = accountData[0,7];
 
-        if (topgrp[0, 8].ToString().Trim() == "0")
+        if (accountData[0, 8].ToString().Trim() == "0")
             this.ddlcmpgroup.Value = "All";
         else
-            this.ddlcmpgroup.Value = topgrp[0, 8];
+            this.ddlcmpgroup.Value = accountData[0, 8];
 
     }
 }

@@ -22,7 +22,7 @@ public partial class management_frm_ImportXSD0n : System.Web.UI.Page
     DataTable dt1 = new DataTable();
     private string FilePath = "";
 
-    private System.IO.FileInfo FIICXCSV;
+    private System.IO.FileInfo savedFile;
     string path;
     string path1;
     string FileName;
@@ -88,7 +88,7 @@ public partial class management_frm_ImportXSD0n : System.Web.UI.Page
                 
                 path = System.IO.Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
 
-                FIICXCSV = new FileInfo(FilePath);
+                savedFile = new FileInfo(FilePath);
                 File.Copy(FilePath, path, true);
 
             ClearArray();
@@ -169,7 +169,7 @@ public partial class management_frm_ImportXSD0n : System.Web.UI.Page
                 
                 path = System.IO.Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
 
-                FIICXCSV = new FileInfo(FilePath);
+                savedFile = new FileInfo(FilePath);
                 File.Copy(FilePath, path, true);
 
             ClearArray();
