@@ -11,7 +11,6 @@ using DevExpress.Web.ASPxClasses;
 using DevExpress.Web.ASPxEditors;
 using DevExpress.Web.ASPxGridView;
 using DevExpress.Web.ASPxGridView.Export;
-using DevExpress.Web.ASPxEditors;
 using System.Data.SqlClient;
 using DevExpress.Web.ASPxTabControl;
 

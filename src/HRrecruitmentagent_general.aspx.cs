@@ -16,7 +16,6 @@ using System.Data.SqlClient;
 using BusinessLogicLayer;
 using DataAccessLayer;
 using EntityLayer.CommonELS;
-using DevExpress.Web.ASPxEditors;
 
 public class management_HRrecruitmentagent_general : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
