@@ -344,7 +344,7 @@ public partial class management_dpacc : System.Web.UI.Page
         }
 
         txtid.Text = accountData[0,0];
-        string grpid = accountData[0, 1];
+        string segmentId = accountData[0, 1];
 
         if (_DP == "NSDL")
         {
